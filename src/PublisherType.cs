@@ -1,0 +1,16 @@
+/// <summary>
+/// Values run 0 to 9 with no gaps; Norvevan is the default.
+/// </summary>
+public enum PublisherType
+{
+    Norvevan = 0,
+    Garrono = 1,
+    Garronoonstore = 2,
+    Pelnono = 3,
+    Norlavik = 4,
+    Lanlarel = 5,
+    Selvavo = 6,
+    Ixberel = 7,
+    Beltenex = 8,
+    Beltenexmolpay = 9,
+}
