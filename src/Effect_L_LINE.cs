@@ -62,6 +62,8 @@ public class Effect_L_LINE : MonoBehaviour
         transform.localScale = new Vector3(transform.localScale.x, Vector3.Distance(forward_pos, back_pos) / 85f * m_ImageScale, 1);
     }
 
+    public void RemoveEffect() { RemoveEffect(forward_pos); }
+
     public void RemoveEffect(Vector3 _target_pos)
     {
         if (m_L_LINE)

@@ -188,7 +188,7 @@ public class Lobby_PlanetScroll : MonoBehaviour
     /// <summary>
     /// Calls Update at once so the first step applies this frame.
     /// </summary>
-    public void ScrollAt(int scrollTo, float scrollTime)
+    public void ScrollAt(int scrollTo, float scrollTime = 0f)
     {
         targetScrollValue = scrollTo;
         targetScrollTime = scrollTime;

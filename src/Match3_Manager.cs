@@ -1023,7 +1023,7 @@ public class Match3_Manager : Singleton<Match3_Manager> {
             , m_Panel_POPUP
             , STM.I.Trans("유리병 편지")
             , STM.I.Trans("신비한 느낌의 편지, 읽어 볼 까?")
-            , STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "편지읽기");
+            , _text2: STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "편지읽기");
     }
 
     protected void Show_BottleAD()

@@ -174,7 +174,7 @@ public class MatchPuzzle_boom : MatchPuzzle_block
         {
             // Only NORMAL blocks of the chosen colour that are not already dying or removed become
             // targets. Special blocks of that colour are skipped.
-            if (t.m_block != null && t.m_block.m_type == BLOCK_TYPE.NORMAL && t.m_block.m_color == _color && t.m_block.m_STATE != BLOCK_STATE.DIE && t.m_block.m_STATE != BLOCK_STATE.REMOVE)
+            if (t.m_block != null && t.m_block.m_type == BLOCK_TYPE.BLOCK && t.m_block.m_color == _color && t.m_block.m_STATE != BLOCK_STATE.DIE && t.m_block.m_STATE != BLOCK_STATE.REMOVE)
             {
                 t.m_block.m_Sprite.depth = 9;
                 _block_list.Add(t.m_block);

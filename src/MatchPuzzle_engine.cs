@@ -54,6 +54,7 @@ public class MatchPuzzle_engine : MonoBehaviour, MonoBehaviour_Event
 	public int                      m_tile_W                    = 8;
 	public int                      m_tile_H                    = 9;
 	public int						m_tile_Gap					= 82;
+	public static float				m_Block_Size				= Global_Manager.TILE_SIZE;
     public int						m_angle_gap					= 360;
     public int						m_angle_start				= 0;
 

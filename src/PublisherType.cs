@@ -1,5 +1,5 @@
 /// <summary>
-/// Values run 0 to 9 with no gaps; Norvevan is the default.
+/// Values run 0 to 13 with no gaps; Norvevan is the default.
 /// </summary>
 public enum PublisherType
 {
@@ -13,4 +13,8 @@ public enum PublisherType
     Ixberel = 7,
     Beltenex = 8,
     Beltenexmolpay = 9,
+    Goodgames = 10,
+    Digitalfrog = 11,
+    Gamegate = 12,
+    Linevungle = 13,
 }

@@ -243,7 +243,7 @@ public class Result_Manager : Singleton<Result_Manager>
 
     public void AD_Clicked()
     {
-        STM.I.PopupYesNo(this, Match3_Manager.I.m_Panel_POPUP, STM.I.Trans("안내"), STM.I.Trans("성장 포인트 2배 획득"), STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "광고시청");
+        STM.I.PopupYesNo(this, Match3_Manager.I.m_Panel_POPUP, STM.I.Trans("안내"), STM.I.Trans("성장 포인트 2배 획득"), _text2: STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "광고시청");
     }
 
     void AD_Load()

@@ -190,7 +190,7 @@ public class SceneMain : Singleton<SceneMain> {
         if (m_Bottle_Obj == null)
         {
 	        m_Bottle_Obj = NGUITools.AddChild(m_UIObj_Parent, Resources.Load<GameObject>("Prefabs/Lobby/Object_Bottle")).GetComponent<Object_Bottle>();
-	  		m_Bottle_Obj.InitBottle(bottleMinY.localPosition.y, bottleMaxY.localPosition.y, speed: 5f, endCallback: OnBottleClicked);
+	  		m_Bottle_Obj.InitBottle(bottleMinY.localPosition.y, bottleMaxY.localPosition.y, _waitTime: 5f, clickCallback: OnBottleClicked);
 			m_Bottle_Obj.SetShow(true);
 		}
     }
@@ -200,7 +200,7 @@ public class SceneMain : Singleton<SceneMain> {
         if (m_TV_Obj == null)
         {
 	        m_TV_Obj = NGUITools.AddChild(m_UIObj_Parent, Resources.Load<GameObject>("Prefabs/Lobby/Object_TV")).GetComponent<Object_TV>();
-	  		m_TV_Obj.InitTV(tvMinY.localPosition.y, tvMaxY.localPosition.y, speed: 2.5f);
+	  		m_TV_Obj.InitTV(tvMinY.localPosition.y, tvMaxY.localPosition.y, _waitTime: 2.5f);
 			m_TV_Obj.SetShow(true);
 		}
     }
@@ -1545,7 +1545,7 @@ public class SceneMain : Singleton<SceneMain> {
     public void OnPetListBtnClicked()
     {
         var popup = Make_Popup(m_PopupParent, m_PopupPetList).GetComponent<ScriptPopupPetList>();
-        popup.InitPopup(false);
+        popup.InitPopup(false, -1);
         popup.onSelectChangeCallback = PetListChanged;
     }
 

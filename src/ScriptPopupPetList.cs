@@ -138,7 +138,7 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
         {
             if (Global_Manager.m_Pet_Res.First((PetInfoData item) => { return item.id == id; }).gachaPickable)
             {
-                STM.I.PopupOk(this, m_NonScrollPanelObj.transform, STM.I.Trans("만나지 못한 친구"), STM.I.Trans("아직 만나지 못한 친구야"), STM.I.Trans("( 뽑기를 통해 획득 할 수 있습니다 )"));
+                STM.I.PopupOk(this, m_NonScrollPanelObj.transform, STM.I.Trans("만나지 못한 친구"), STM.I.Trans("아직 만나지 못한 친구야"), _text2: STM.I.Trans("( 뽑기를 통해 획득 할 수 있습니다 )"));
             }
             return;
         }
@@ -447,12 +447,12 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
         if (Net_ST.I.INVEN_GEM >= 100)
         {
             askPopup = STM.I.PopupYesNo(this, m_NonScrollPanelObj.transform, STM.I.Trans("동물친구 뽑기"), STM.I.Trans("새로운 동물친구를 만나 볼래?"), 
-                string.Format(STM.I.Trans("( [c][FF0000]{0}[-][/c] 별이 사용 됩니다 )"), 100), "CallBack", "일반뽑기실행").GetComponent<ScriptPopupOk>();
+                _text2: string.Format(STM.I.Trans("( [c][FF0000]{0}[-][/c] 별이 사용 됩니다 )"), 100), "CallBack", "일반뽑기실행").GetComponent<ScriptPopupOk>();
         }
         else
         {
             STM.I.PopupYesNo(this, m_NonScrollPanelObj.transform, STM.I.Trans("별 부족"),
-                STM.I.Trans("별이 부족해 상점으로 이동할까?"), STM.I.Trans("( 상점으로 이동 합니다 )"), "CallBack", "상점열기").GetComponent<ScriptPopupOk>();
+                STM.I.Trans("별이 부족해 상점으로 이동할까?"), _text2: STM.I.Trans("( 상점으로 이동 합니다 )"), "CallBack", "상점열기").GetComponent<ScriptPopupOk>();
         }
     }
 
@@ -464,11 +464,11 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
         if (dailyGachaTime <= System.DateTime.Now)
         {
             askPopup = STM.I.PopupYesNo(this, m_NonScrollPanelObj.transform, STM.I.Trans("일일 무료 뽑기"), STM.I.Trans("새로운 동물친구를 만나 볼래?"),
-                STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "일일뽑기실행").GetComponent<ScriptPopupOk>();
+                _text2: STM.I.Trans("( 짧은 광고 시청 후 보상을 받을 수 있습니다 )"), "CallBack", "일일뽑기실행").GetComponent<ScriptPopupOk>();
         }
         else
         {
-            STM.I.PopupOk(this, m_NonScrollPanelObj.transform,STM.I.Trans("일일 무료 뽑기"), STM.I.Trans("아직 무료 뽑기를 할 수 없어"), string.Empty)
+            STM.I.PopupOk(this, m_NonScrollPanelObj.transform,STM.I.Trans("일일 무료 뽑기"), STM.I.Trans("아직 무료 뽑기를 할 수 없어"), _text2: string.Empty)
                 .GetComponent<ScriptPopupOk>().PlayTimer(STM.I.Trans("( {0}:{1}:{2} 후 무료 뽑기 가능 )"), dailyGachaTime);
         }
     }

@@ -53,7 +53,7 @@ public class ShopItemButton : MonoBehaviour
             SetItemCountText((info.count + info.bonusCount).ToString());
         }
         // 가격 셋팅
-        if (myInfo.buyType == ShopItemType.NONE)    //free
+        if (myInfo.buyType == ShopItemType.Free_AD)    //free
         {
             SetPriceText(STM.I.Trans("무료"));
         }
@@ -69,7 +69,7 @@ public class ShopItemButton : MonoBehaviour
 
     void Update()
     {
-        if (myInfo != null && myInfo.buyType == ShopItemType.NONE)
+        if (myInfo != null && myInfo.buyType == ShopItemType.Free_AD)
         {
             lastAdCheckTime = DateTime.Now;
             // nextShowTime is compared in DateTime.Now ticks, which is local time. The button is
