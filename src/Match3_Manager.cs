@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using G.Ads;
+using static G.Ads;
 using Newtonsoft.Json;
 
 public class Match3_Manager : Singleton<Match3_Manager> {

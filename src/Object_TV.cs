@@ -355,7 +355,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
 
                 Net_ST.I.OfferWall_list(_sander, _storeType);
                 yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
-                if (_result.IsError != InetEror.OK)
+                if (_result.IsError != IS_ERROR.OK)
                 {
                     Debug.LogError("네트워크 에러 Check_List_0: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                     STM.I.Default_Event(this, transform, _result.m_netType, _result.m_msg_receive);

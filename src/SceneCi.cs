@@ -285,7 +285,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
 
-        if (_result.m_netType == MSG_TYPE.SOCKET_TIMEOUT || _result.IsError != ERROR_BIT.NONE)
+        if (_result.m_netType == MSG_TYPE.SOCKET_TIMEOUT || _result.IsError != IS_ERROR.OK)
         {
             Net_ST.I.SetDisConnect();
             STM.I.ShowToast("Server not found", string.Empty);

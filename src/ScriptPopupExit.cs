@@ -335,7 +335,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
                     Net_ST.I.OfferWall_list(_sander, _storeType);
                     yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
 
-                    if (_result.IsError == Net_ST.QueueObj.NetType.error)
+                    if (_result.IsError == IS_ERROR.ERROR)
                     {
                         Debug.LogError("네트워크 에러 Check_List_0: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
                         STM.I.Default_Event(this, transform, _result.m_netType, _result.m_msg_receive);

@@ -232,7 +232,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 			Net_ST.I.Call_SocialLink(_sander, _s_type, _s_id);
 			yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
 
-			if (_result.IsError != ERROR_MSG.RESULT_SUCCESS)
+			if (_result.IsError != IS_ERROR.OK)
 			{
 				// An account already linked elsewhere offers to load it; accepting routes to
 				// CallBack with type and id appended.

@@ -19,6 +19,7 @@ namespace UnityEngine
         internal float at;              // WaitForSeconds: scaled time to resume at
         internal AsyncOperation op;
         internal List<Coroutine> waiters;
+        internal Coroutine() { }
         internal void Stop() { done = true; stack.Clear(); }
     }
 
@@ -403,6 +404,7 @@ namespace UnityEngine
                 if (c is Transform || !c.Alive) continue;
                 foreach (FieldInfo f in SerializedFields(c.GetType()))
                 {
+                    if (f.IsDefined(typeof(HideInInspector), false)) continue;     // not settable in a scene
                     Type ft = f.FieldType;
                     bool list = ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>);
                     if (ft.IsArray || list)
@@ -499,7 +501,7 @@ namespace UnityEngine
         // Forgets everything (no messages are sent).
         internal static void Reset()
         {
-            foreach (GameObject go in objects) foreach (Component c in Hierarchy(go)) { c.m_destroyed = true; c.m_go.m_destroyed = true; }
+            foreach (GameObject go in objects) { go.m_destroyed = true; foreach (Component c in go.components) c.m_destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
             scenes.Clear(); prefabBuilders.Clear(); prefabs.Clear(); Resources.s_cache.Clear();
             pending = null; activeScene = ""; requestedScene = null; requestedOp = null; quitRequested = false;

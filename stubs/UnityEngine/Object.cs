@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public string name
         {
-            get => this is Component c ? c.gameObject.m_name : m_name;
+            get => this is Component c ? c.m_go?.m_name : m_name;
             set { if (this is Component c) c.gameObject.m_name = value; else m_name = value; }
         }
 

@@ -1,0 +1,6 @@
+public enum AdsType
+{
+    Banner,
+    Native,
+    AdChoices,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Default means the banner's default position (G.AdsSettings.BannerAdPositionType).
+/// </summary>
+public enum BannerAdPositionType
+{
+    Default,
+    Top,
+    Bottom,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class PathHelper
+{
+    public static string persistentDataPath { get { return Application.persistentDataPath; } }
+}
