@@ -58,11 +58,7 @@ public static class G
         public static Coroutine StartCoroutine(IEnumerator routine) { return H.StartCoroutine(routine); }
 
         /// <summary>SDK callbacks may come from any thread; the action runs in the host's next Update.</summary>
-        public static void ExecuteOnMainThread(Action action)
-        {
-            _queue.Enqueue(action);
-            _ = H;
-        }
+        public static void ExecuteOnMainThread(Action action) { _queue.Enqueue(action); }
     }
 
     public sealed class BuildSettings : global::BuildSettings { }
