@@ -46,7 +46,7 @@ public class STD
         int _heart = Net_ST.I.INVEN_HEART;
         if (!OPTION_NOTI || _heart >= Net_ST.I.INVEN_HEART_MAX) return;
         int _sec = Net_ST.I.INVEN_HEART_SEC + (Net_ST.I.INVEN_HEART_MAX - _heart - 1) * Net_ST.HEART_SEC;
-        STM.I.Local_PUSH("heart_full", "퍼즐 플래닛", "하트가 가득 찼어요! 다시 도전해 보세요.", _sec);
+        STM.I.Local_PUSH("heart_full", "알림", "하트가 가득 찼어요! 다시 도전해 보세요.", _sec);
     }
 
     /// <summary>
