@@ -120,7 +120,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 		for (int i = _angle_start; i < 360; i += _angle_gap)
 		{
 			// 0.017453292 is pi / 180, the degrees-to-radians factor.
-			double _angle_radian = i * 0.017453292f;
+			double _angle_radian = i * (double)0.017453292f;
 			Vector3 pos_next = this.transform.localPosition + new Vector3(
 				( float ) ( _tile_Gap * System.Math.Sin( _angle_radian ) ),
 				( float ) ( _tile_Gap * System.Math.Cos( _angle_radian ) ), 0 );
