@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 // The Unity player's part: registers the scenes and prefabs built in code, loads CiScene (or the scene named on the
 // command line), steps frames and plays the commands read from standard input, one per line.
-static class Program
+public static class Program
 {
     // NGUI's components (widgets and panels are UIRects, tweens UITweeners): auto-filled like engine types.
     static readonly Type[] Ngui = { typeof(UIRect), typeof(UITweener), typeof(UIButton), typeof(UIEventTrigger), typeof(UIToggle),
@@ -16,34 +16,44 @@ static class Program
 
     static void Main(string[] args)
     {
+        Register();
+        Player.LoadScene(args.Length > 0 ? args[0] : "CiScene");
+        Steps(3);
+
+        string line;
+        while (!Player.QuitRequested && (line = Console.ReadLine()) != null && Do(line)) { }
+    }
+
+    /// <summary>Registers the scenes and prefabs built in code (the tests call it too).</summary>
+    public static void Register()
+    {
         Player.IsPluginType = t => t.Assembly == typeof(GameObject).Assembly || (t.Namespace ?? "").StartsWith("Spine")
             || Ngui.Any(n => n.IsAssignableFrom(t));
         Popups.Register();
         CiScene.Register();
         LobbyScene.Register();
         GameScenes.Register();
-        Player.LoadScene(args.Length > 0 ? args[0] : "CiScene");
-        Steps(3);
+    }
 
-        string line;
-        while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+    /// <summary>Plays one command line, then a few frames; false on quit.</summary>
+    public static bool Do(string line)
+    {
+        string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (a.Length == 0 || a[0].StartsWith("#")) return true;
+        Console.WriteLine("> " + line.Trim());
+        switch (a[0])
         {
-            string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (a.Length == 0 || a[0].StartsWith("#")) continue;
-            Console.WriteLine("> " + line.Trim());
-            switch (a[0])
-            {
-                case "wait": Steps((int)Math.Ceiling(F(a[1]) / Player.FrameTime - 1e-4)); break;
-                case "tap": Tap(line.Trim().Substring(3).Trim()); break;
-                case "touch": Drag(F(a[1]), F(a[2]), F(a[1]), F(a[2])); break;
-                case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
-                case "key": if (Enum.TryParse(a[1], true, out KeyCode k)) Player.PressKey(k); else Console.WriteLine("Error: no key " + a[1]); break;
-                case "screen": ShowScreen(); break;
-                case "quit": return;
-                default: Console.WriteLine("Error: unknown command " + a[0]); break;
-            }
-            Steps(3);
+            case "wait": Steps((int)Math.Ceiling(F(a[1]) / Player.FrameTime - 1e-4)); break;
+            case "tap": Tap(line.Trim().Substring(3).Trim()); break;
+            case "touch": Drag(F(a[1]), F(a[2]), F(a[1]), F(a[2])); break;
+            case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
+            case "key": if (Enum.TryParse(a[1], true, out KeyCode k)) Player.PressKey(k); else Console.WriteLine("Error: no key " + a[1]); break;
+            case "screen": ShowScreen(); break;
+            case "quit": return false;
+            default: Console.WriteLine("Error: unknown command " + a[0]); break;
         }
+        Steps(3);
+        return true;
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
