@@ -23,6 +23,7 @@ static class LobbyScene
         Transform root = Build.UiRoot();
         Build.Obj("GUI_Mgr", null, typeof(NetSocket));
         Build.Obj("CheckHeartFree", null, typeof(CheckHeartFree));
+        Build.Obj("frame_count", null, typeof(frame_count));
         var main = Build.Add<SceneMain>("SceneMain", root);
         main.m_PopupParent = Build.Obj("PopupParent", root, typeof(UIPanel)).transform;
         main.m_Background_Space_Color = new List<Color> { Color.black };

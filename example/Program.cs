@@ -91,7 +91,7 @@ public static class Program
         Player.SetMouse(new Vector3(x2, y2), false);
     }
 
-    // The scene name, the open popups (panels named Popup*) and every active label with text.
+    // The scene name, the open popups (panels named Popup*), every active label with text, and the game's board.
     static void ShowScreen()
     {
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
@@ -99,8 +99,10 @@ public static class Program
         var roots = Build.Roots.Where(r => r.activeInHierarchy).ToList();
         foreach (UIPanel p in roots.SelectMany(r => r.transform.GetComponentsInChildren<UIPanel>()).Where(p => p.name.StartsWith("Popup") && p.name != "PopupParent"))
             Console.WriteLine("popup: " + PathOf(p.transform));
+        foreach (string g in GUI.labels) Console.WriteLine("gui: " + g);
         foreach (UILabel l in roots.SelectMany(r => r.transform.GetComponentsInChildren<UILabel>()).Where(l => l.text != ""))
             Console.WriteLine(PathOf(l.transform) + ": " + l.text.Replace("\r", "").Replace("\n", "\\n"));
+        foreach (string row in GameScenes.Board()) Console.WriteLine(row);
     }
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

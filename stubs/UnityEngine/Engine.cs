@@ -473,6 +473,8 @@ namespace UnityEngine
                     if (inv.mb.Alive) Run(inv.mb, FindMethod(inv.mb.GetType(), inv.name, 0), null);
                 }
             Phase("LateUpdate");
+            GUI.labels.Clear();
+            Phase("OnGUI");
             inEndOfFrame = true;
             ResumeCoroutines(true);
             foreach (var d in delayedDestroy.ToArray())

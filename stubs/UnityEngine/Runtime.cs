@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Time, Input, Screen, Camera, Cursor, Debug, SystemInfo and the no-op immediate GUI.
+// Stand-in for the Unity engine: Time, Input, Screen, Camera, Cursor, Debug, SystemInfo and the immediate GUI (its labels are kept, not drawn).
 using System;
 using System.Collections.Generic;
 
@@ -112,6 +112,9 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        /// <summary>The labels drawn by OnGUI this frame (nothing is rendered; the player prints them).</summary>
+        public static readonly System.Collections.Generic.List<string> labels = new System.Collections.Generic.List<string>();
+
+        public static void Label(Rect position, string text, GUIStyle style) { labels.Add(text); }
     }
 }

@@ -5,9 +5,17 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Xunit;
 
-// The remote console's request context and the response helpers, on 127.0.0.1.
-public class ConsoleHttpTests
+// Small parts: the frame counter's label, the remote console's request context and the response helpers.
+public class SmallPartsTests
 {
+    [Fact]
+    public void FrameCounterShowsTheFrameTime()
+    {
+        Play.Start("LobbyScene");
+        Play.Do("wait 3");
+        Assert.Contains("gui: 33.3 ms (30 fps)", Play.Screen());
+    }
+
     static int FreePort()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
