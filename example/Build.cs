@@ -9,6 +9,9 @@ static class Build
     // Every object made without a parent (scene roots, prefab templates), so `screen` can walk the scene.
     public static readonly List<GameObject> Roots = new List<GameObject>();
 
+    // What an input's On Submit calls, as wired in NGUI's inspector (the stand-in's UIInput keeps only its value).
+    public static readonly Dictionary<UIInput, EventDelegate> Submit = new Dictionary<UIInput, EventDelegate>();
+
     public static GameObject Obj(string name, Transform parent, params Type[] components)
     {
         var go = new GameObject(name);

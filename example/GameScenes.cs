@@ -121,6 +121,7 @@ static class GameScenes
         m3.m_Button_Pause = Button(m3, "OnClicked_Pause_POPUP", ui).gameObject;
         m3.m_Object_Planet = Planet(ui);
         Items(ui, enginePanel, items, out BoxCollider mixCollider, out BoxCollider hammerCollider);
+        Control(ui, m3, eng);
 
         // Popups: the panel STM's popups open under, and the game's own popups
         Transform popups = Obj("Panel_POPUP", m3go.transform, typeof(UIPanel)).transform;
@@ -171,7 +172,8 @@ static class GameScenes
         foreach (string layer in new[] { "Layer_Tile", "Layer_Block", "Layer_Ui" }) Obj(layer, eng.transform);
         items = Obj("Layer_Item", eng.transform).transform;
         Transform group = Off(Obj("Group_Instance", eng.transform)).transform;
-        Obj("Ani_타일", Obj("SQUARE", group).transform, typeof(MatchPuzzle_tile), typeof(CircleCollider2D));
+        foreach (string shape in new[] { "SQUARE", "HEXA" })   // a tile template per map shape (the debug panel switches)
+            Obj("Ani_타일", Obj(shape, group).transform, typeof(MatchPuzzle_tile), typeof(CircleCollider2D));
         Piece<MatchPuzzle_block>("OBJ_블럭", group);
         Piece<MatchPuzzle_boom>("OBJ_폭탄", group);
         Piece<MatchPuzzle_obstruct>("OBJ_방해", group);
@@ -286,6 +288,19 @@ static class GameScenes
         im.m_Effect_Explosion = Add<ParticleSystem>("Explosion", items);
     }
 
+    // The debug control panel (control mode, map shape, colour count and its label) and the two cheats.
+    static void Control(Transform parent, Match3_Manager m3, MatchPuzzle_engine eng)
+    {
+        Match_Control mc = Add<Match_Control>("Match_Control", parent);
+        mc.m_engine = eng;
+        mc.m_colors = Build.Label("Colors", mc.transform, "0");
+        foreach (string m in new[] { "Set_Control_SWIPE", "Set_Control_SWIPE_BLAST", "Set_Control_BLAST", "Set_Control_DRAG",
+                                     "Set_Map_SQUARE", "Set_Map_HEXA", "Set_Color_UP", "Set_Color_DOWN" })
+            Button(mc, m, mc.transform);
+        Button(m3, "CheatClear", mc.transform);
+        Button(m3, "CheatFail", mc.transform);
+    }
+
     // Fail popup: title, continue by ad (hidden from the second failure), retry, exit; hearts shown while open.
     static GameObject FailPopup(Transform popups, Match3_Manager m3, Trans_Manager tr)
     {
@@ -389,6 +404,46 @@ static class GameScenes
         tr.m_Tutorial_Skip = Text("Label", Button(tm, "SkipBtnClicked", tm.transform).transform);
     }
 
+    // The board as `screen` prints it: a header (state, moves, score, the tile whose block wobbles as a hint), then a
+    // row per board row (y = 0 on top), three characters a cell: the piece (colour 0-5; bombs @ colour, X 3x3, R row,
+    // C column; obstructions L/P lock, V vine, S stone, M moss, * star; . empty), its health or top (c/C chain, b/B
+    // bubble, by hits left), g for glass; between cells | wood, ! iron; under a row --- wood, === iron.
+    public static IEnumerable<string> Board()
+    {
+        Match3_Manager m3 = Object.FindObjectOfType(typeof(Match3_Manager)) as Match3_Manager;
+        if (m3 == null || m3.m_engine.m_TILE_LIST.Count == 0) yield break;
+        var tiles = new MatchPuzzle_tile[8, 8];
+        foreach (MatchPuzzle_tile t in m3.m_engine.m_TILE_LIST) tiles[t.x, t.y] = t;
+        var rows = new List<string>();
+        string hint = "";
+        for (int y = 0; y < 8; y++)
+        {
+            string row = "", under = "";
+            for (int x = 0; x < 8; x++)
+            {
+                MatchPuzzle_tile t = tiles[x, y];
+                if (t == null) { row += "    "; under += "    "; continue; }   // a HEXA board (debug panel) leaves gaps
+                MatchPuzzle_block b = t.m_block;
+                string cell = b == null ? ". " : b.m_type == MatchPuzzle_block.BLOCK_TYPE.BLOCK ? b.m_color + " "
+                    : b.m_type == MatchPuzzle_block.BLOCK_TYPE.BOOM ? "@XRC"[b.m_color] + " "
+                    : b.m_color <= 2 ? (b.m_color == 1 ? "L " : "P ") : b.m_color <= 9 ? (b.m_color <= 6 ? "V" : "S") + b.m_health
+                    : b.m_color == 10 ? "M " : "* ";
+                if (b != null && b.m_top_obj != null)
+                    cell = cell[0] + (b.m_top_obj.m_type <= TOP_KIND.CHAIN_2 ? "cC" : "bB")[b.m_top_obj.m_health - 1].ToString();
+                if (b != null && b.transform.localEulerAngles.z != 0) hint = $" hint {x},{y}";
+                row += cell + (t.m_root != null ? "g" : " ") + Line(t, 90, " |!", 1);
+                under += Line(t, 180, "   ---===", 3) + " ";
+            }
+            rows.Add(row.TrimEnd());
+            if (under.Trim() != "") rows.Add(under.TrimEnd());
+        }
+        yield return $"board: {m3.m_engine.GetState()} moves {m3.m_SWICH_COUNT} score {m3.GetScore()}{hint}";
+        foreach (string row in rows) yield return row;
+    }
+
+    static string Line(MatchPuzzle_tile t, int angle, string marks, int w) =>
+        marks.Substring((t.m_Dic_LineLink.TryGetValue(angle, out MatchPuzzle_line l) ? (int)l.m_type : 0) * w, w);
+
     // ------------------------------------------------------------------------------------------ the map tool
 
     static void BuildMapTool()
@@ -437,11 +492,17 @@ static class GameScenes
         mt.m_Button_Line = Kind("Button_Line", LineData.GetSpriteName(LINE_KIND.WOOD));
 
         Transform inputs = Obj("Inputs", mt.transform).transform;
-        UIInput Field(string name, string value) { UIInput i = Add<UIInput>(name, inputs); i.value = value; return i; }
-        mt.m_Input_planet = Field("Input_planet", "");
-        mt.m_Input_level = Field("Input_level", "");
-        mt.m_Input_pattern = Field("Input_pattern", "");
-        mt.m_Input_rand = Field("Input_rand", "");
+        UIInput Field(string name, string value, string submit = null)
+        {
+            UIInput i = Add<UIInput>(name, inputs);
+            i.value = value;
+            if (submit != null) Build.Submit[i] = new EventDelegate(mt, submit);
+            return i;
+        }
+        mt.m_Input_planet = Field("Input_planet", "", "OnUIInputChanged");
+        mt.m_Input_level = Field("Input_level", "", "OnUIInputChanged");
+        mt.m_Input_pattern = Field("Input_pattern", "", "OnUIInputChanged");
+        mt.m_Input_rand = Field("Input_rand", "", "OnRandomInputChanged");
         mt.m_Input_STONE_health = Field("Input_STONE_health", "1");
         mt.m_Input_CHAIN_health = Field("Input_CHAIN_health", "1");
         mt.m_Input_BUBBLE_health = Field("Input_BUBBLE_health", "1");

@@ -46,8 +46,11 @@ static class LobbyScene
         main.m_Heart_Time = Build.Label("HeartTime", main.m_Heart_Icon);
         main.m_Star_Count = Build.Label("StarCount", Build.Button("Show_Shop", top, main, "Show_Shop").transform);
         main.m_InfiniteModeBtnObj = Build.Button("OnRankingModeClicked", top, main, "OnRankingModeClicked");
-        foreach (string m in new[] { "Show_Option", "Show_Social", "Show_Ranking", "Show_Message", "Click_Media", "Show_Back" })
+        foreach (string m in new[] { "Show_Option", "Show_Social", "Show_Ranking", "Show_Message", "Click_Media", "Show_Back", "Show_SandMail", "Show_FiveStar" })
             Build.Button(m, top, main, m);
+        // The coupon popup, which no script opens: its button is wired in the inspector.
+        Build.Obj("Coupon", top, typeof(UISprite), typeof(UIButton)).GetComponent<UIButton>().onClick
+            .Add(new EventDelegate(() => main.Make_Popup(main.m_PopupParent, Resources.Load<GameObject>("Inspector/PopupCoupon"))));
         // The pet list button; a won pet flies to it and it pulses with a copy of its child's TweenScale.
         var petList = Build.Button("팻도감", top, main, "OnPetListBtnClicked");
         Build.Tween<TweenScale>(Build.Obj("팻구출TweenScale", petList.transform)).to = Vector3.one * 1.2f;
@@ -85,6 +88,9 @@ static class LobbyScene
         Build.Set(p, "butterflyPrefab", Resources.Load<GameObject>("Inspector/Butterfly"));
         Build.Set(p, "plannetFog", Resources.Load<GameObject>("Inspector/PlanetFog"));
         p.m_Layer_Pet = Build.Obj("m_Layer_Pet", t);
+        // The signs the centred planet shows: coming soon, or locked until it is opened.
+        p.m_Layer_ComingSoon = Build.Label("ComingSoon", t, "Coming soon").gameObject;
+        p.m_Layer_LockObjects = Build.Label("Locked", t, "Locked").gameObject;
         var slots = new List<PlanetPetSlot>();
         for (int i = 0; i < 2; i++)
         {

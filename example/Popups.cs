@@ -22,8 +22,8 @@ static class Popups
         Player.RegisterPrefab("Prefabs/Ui_Popup/PopupOption", Option);
         Player.RegisterPrefab("Prefabs/Ui_Popup/PopupShopLite", Shop);
         Player.RegisterPrefab("Prefabs/Ui_Popup/PopupBigBanner", () => Closable<ScriptPopupBannerBig>("PopupBigBanner", s => s.m_sprite_shadow = Shadow(s)));
-        // SceneMain loads this path for its ranking popup too (jobs-lobby B8), so it carries the ranking script.
-        Player.RegisterPrefab("Prefabs/Ui_Popup/PopupAttendance", () => Closable<ScriptPopupRanking>("PopupAttendance", s => s.m_sprite_shadow = Shadow(s)));
+        Player.RegisterPrefab("Prefabs/Ui_Popup/PopupRanking", () => Closable<ScriptPopupRanking>("PopupRanking", s => s.m_sprite_shadow = Shadow(s)));
+        Player.RegisterPrefab("Inspector/PopupCoupon", Coupon);
         Player.RegisterPrefab("Prefabs/Ui_Popup/PopupFiveStar", FiveStar);
         Player.RegisterPrefab("Prefabs/Ui_Popup/PopupSocial", Social);
         Player.RegisterPrefab("Prefabs/Lobby/PopupSynopsis", Synopsis);
@@ -123,10 +123,10 @@ static class Popups
         return p.gameObject;
     }
 
-    // A cross-promotion row: a poster, centred by UICenterOnChild; a tap opens its link.
+    // A cross-promotion row (the template is the first row, Item_0): a poster, centred by UICenterOnChild; a tap opens its link.
     static GameObject PromoRow(Transform table, MonoBehaviour owner)
     {
-        var row = Build.ButtonSelf("Item", table, owner, "Click_URL");
+        var row = Build.ButtonSelf("Item_0", table, owner, "Click_URL");
         row.AddComponent<UICenterOnChild>();
         Build.Obj("poster", row.transform, typeof(UITexture));
         return row;
@@ -151,6 +151,7 @@ static class Popups
             p.m_3_item_panel = Build.Obj("m_3_item_panel", t, typeof(UIPanel), typeof(UIScrollView));
             p.m_3_item_table = Build.Obj("m_3_item_table", p.m_3_item_panel.transform, typeof(UITable));
             p.m_3_item_rowObj = PromoRow(p.m_3_item_table.transform, p);
+            Build.ButtonSelf("Click_OUR_COMPANY", t, p, "Click_OUR_COMPANY");
         });
     }
 
@@ -213,6 +214,17 @@ static class Popups
                 item.buyButton = Build.Button("buyButton", item.transform, item, "OnButtonClick").GetComponent<UIButton>();
                 p.m_shopItemBtnList.Add(item);
             }
+            foreach (string m in new[] { "Show_VideoAd", "Show_Tapjoy", "Show_Restore" }) Build.Button(m, t, p, m);
+        });
+    }
+
+    static GameObject Coupon()
+    {
+        return Closable<ScriptPopupCoupon>("PopupCoupon", p =>
+        {
+            p.m_sprite_shadow = Shadow(p, typeof(UISprite));
+            p.m_textbox_coupon_id = Build.Obj("m_textbox_coupon_id", p.transform, typeof(UIInput));
+            Build.Button("Click_UseCoupon", p.transform, p, "Click_UseCoupon");
         });
     }
 
@@ -336,7 +348,7 @@ static class Popups
         tv.tvObj = Build.Obj("tvObj", tv.transform, typeof(UISprite));
         tv.m_item_panel = Build.Obj("m_item_panel", tv.transform, typeof(UIPanel), typeof(UIScrollView));
         tv.m_item_table = Build.Obj("m_item_table", tv.m_item_panel.transform, typeof(UITable), typeof(UICenterOnChild));
-        tv.m_item_rowObj = Build.ButtonSelf("Item", tv.m_item_table.transform, tv, "Click_URL");
+        tv.m_item_rowObj = Build.ButtonSelf("Item_0", tv.m_item_table.transform, tv, "Click_URL");
         Build.Obj("poster", tv.m_item_rowObj.transform, typeof(UITexture));
         return tv.gameObject;
     }

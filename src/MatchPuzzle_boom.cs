@@ -260,14 +260,15 @@ public class MatchPuzzle_boom : MatchPuzzle_block
         // Marking the block SELECT while the swap animates keeps it in a live state until the
         // combo resolves. DIE is set only at the end of this coroutine.
         m_STATE = BLOCK_STATE.SELECT;
+        // _sTile is dereferenced here without a null check, so the mixed path expects a partner
+        // tile. The partner block's colour decides which combination fires below; it is read
+        // before the wait, as the partner bomb is already dying and may be gone after the glide.
+        int s_color = _sTile.m_block.m_color;
         while (_tile.m_IsSwiping || (_sTile != null && !_sTile.IsEnd_Swiping()))
         {
             yield return null;
         }
 
-        // _sTile is dereferenced here without a null check, so the mixed path expects a partner
-        // tile. The partner block's colour decides which combination fires below.
-        int s_color = _sTile.m_block.m_color;
         Vector3 _pos = _tile.transform.localPosition;
         if (m_ENGINE.GetState() != MatchPuzzle_engine.UI_STATE.RESULT) m_ENGINE.SetState(MatchPuzzle_engine.UI_STATE.PLAYING_MOVEING);
 

@@ -351,8 +351,8 @@ public class MatchPuzzle_engine : MonoBehaviour, MonoBehaviour_Event
                 }
                 else
                 {
-                    // Outside the tutorial the tutorial manager object is destroyed.
-                    Destroy(Singleton<Tutorial_Manager>.I.gameObject);
+                    // Outside the tutorial the tutorial manager object is destroyed (once: a rebuild comes here again).
+                    if (Singleton<Tutorial_Manager>.I != null) Destroy(Singleton<Tutorial_Manager>.I.gameObject);
 
                     string planet_tree = Global_Manager.m_Select_Stage.m_Planet_Num + "_" + Global_Manager.m_Select_Stage.m_Tree_Num;
                     // The callback either shows the guide popup, and the MISSION branch in Update

@@ -470,7 +470,8 @@ public class MatchPuzzle_tile : MonoBehaviour
 			}
 		}
 
-		foreach (var child in _tilelist)
+		// L_LINE and EDGE list the centre tile once per axis; each tile is handled once.
+		foreach (var child in new HashSet<MatchPuzzle_tile>(_tilelist))
 		{
 			if (child.m_block.m_top_obj == null)
 			{
@@ -829,7 +830,9 @@ public class MatchPuzzle_tile : MonoBehaviour
 
 		if (m_ENGINE.m_ItemHammerClicked == true)
 		{
-			Singleton<Item_Manager>.I.Create_Hammer( this.transform.localPosition );
+			// The hammer aims while held and strikes on release (engine: Update_ClickObject).
+			if (_key == MatchPuzzle_engine.MOUSE_EVENT.UP)
+				Singleton<Item_Manager>.I.Create_Hammer( this.transform.localPosition );
 
 			return;
 		}
@@ -838,8 +841,10 @@ public class MatchPuzzle_tile : MonoBehaviour
 		else if (m_isLocked)
 			return;
 
-		// While a block is busy, only UP gets through, so a release is never missed.
-		if ((_key != MatchPuzzle_engine.MOUSE_EVENT.UP && m_block.m_STATE != MatchPuzzle_block.BLOCK_STATE.READY)
+		// While a block is busy, only UP gets through, so a release is never missed. A block BLAST
+		// selected takes the second tap that blasts its group.
+		if ((_key != MatchPuzzle_engine.MOUSE_EVENT.UP && m_block.m_STATE != MatchPuzzle_block.BLOCK_STATE.READY
+			&& !(m_ENGINE.m_control_type == MatchPuzzle_engine.CONTROL_TYPE.BLAST && m_block.m_STATE == MatchPuzzle_block.BLOCK_STATE.SELECT))
 			|| m_ENGINE.GetState() == MatchPuzzle_engine.UI_STATE.MISSION
 			|| Singleton<Match3_Manager>.I.CheckMouseClick() || Singleton<Match3_Manager>.I.CheckWaitEffect())
 			return;

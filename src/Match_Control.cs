@@ -48,14 +48,19 @@ public class Match_Control : MonoBehaviour
     public void Set_Map_SQUARE()
     {
         m_engine.m_tile_type = MatchPuzzle_engine.MAP_TYPE.SQUARE;
-        // Rebuilds the map at once so the new tile shape takes effect.
+        // Rebuilds the map at once so the new tile shape takes effect; the rebuilt board takes input
+        // at once (the ready sequence runs only once a stage).
+        m_engine.Map_Init();
         m_engine.Map_Make();
+        m_engine.SetState(MatchPuzzle_engine.UI_STATE.PLAYING_READY);
     }
 
     public void Set_Map_HEXA()
     {
         m_engine.m_tile_type = MatchPuzzle_engine.MAP_TYPE.HEXA;
+        m_engine.Map_Init();
         m_engine.Map_Make();
+        m_engine.SetState(MatchPuzzle_engine.UI_STATE.PLAYING_READY);
     }
 
     /// <summary>

@@ -126,7 +126,7 @@ public class SceneMain : Singleton<SceneMain> {
 
         m_PopupAttendance = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupAttendance");
         m_PopupShop = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupShopLite");
-        m_PopupRanking = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupAttendance");
+        m_PopupRanking = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupRanking");
         m_PopupBigBanner = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupBigBanner");
         m_PopupOption = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupOption");
         m_PopupPolicy = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupPolicy");
@@ -671,6 +671,7 @@ public class SceneMain : Singleton<SceneMain> {
     {
         m_UI_SATATE = _satate;
         Check_Online();
+        if (m_UI_SATATE != _satate) return; // Check_Online went offline and ran LOAD_PLAYERINFO already
 
         if (Debug.isDebugBuild)
             STM.I.ShowToast(m_UI_SATATE.ToString(), "");

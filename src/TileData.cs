@@ -103,11 +103,11 @@ public class TileData : BaseData
 
 				if (_num == 1)
 				{
-					return "jam_interruption_2";
+					return "jam_interruption_1";
 				}
 				else if (_num == 2)
 				{
-					return "jam_interruption_1";
+					return "jam_interruption_2";
 				}
 				else if (_num == 3)
 				{

@@ -76,7 +76,8 @@ class Server(JsonElement settings)
             case "OFFERWALL_LIST":
                 var list = settings.GetProperty("offerwall").GetProperty("list").EnumerateArray().ToList();
                 return Ok(f[0], new[] { Arg(1), list.Count.ToString() }.Concat(list.SelectMany(e =>
-                    new[] { "package", "app_id", "trans", "icon", "extra" }.Select(k => e.GetProperty(k).GetString()))).ToArray());
+                    new[] { "package", "app_id", "trans", "icon", "extra" }.Select(k => k == "icon" ? Icon(e.GetProperty(k).GetString())
+                        : e.GetProperty(k).GetString()))).ToArray());
             case "JOIN":
                 acc = new Account { Uid = "G" + Guid.NewGuid().ToString("N")[..12].ToUpperInvariant(), Os = Arg(1) };
                 accounts[acc.Uid] = acc;
@@ -160,6 +161,9 @@ class Server(JsonElement settings)
 
     static string Ok(string type, params string[] tokens) => string.Join("\t", new[] { type, "OK" }.Concat(tokens.Select(Escape)));
     static string Error(string type) => type + "\tERROR";
+
+    // An icon path in settings.json is a file beside the program (offerwall/); the client reads it by its full path.
+    static string Icon(string path) => Path.Combine(AppContext.BaseDirectory, path);
 
     static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 

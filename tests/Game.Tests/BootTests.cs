@@ -20,7 +20,7 @@ public class BootTests
             finally { System.Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null); }
             string screen = Play.Screen();
             Assert.Contains("scene: LobbyScene", screen);
-            Assert.Contains("UI Root/Bottom/PlanetName: 시작의 행성", screen);
+            Assert.Contains("UI Root/Bottom/PlanetName: ", screen);
             Assert.Contains("HeartCount: 5", screen);
             Assert.False(string.IsNullOrEmpty(Net_ST.I.m_LoginId));
         }

@@ -6,12 +6,23 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Shared by the tests: a fresh engine with its own save folder, and a way to run a coroutine to its end.
+// Shared by the tests: a fresh engine with its own save folder and its own copy of Assets (the map tool writes
+// there), the game server stand-in, and ways to step frames until something is done.
 static class Engine
 {
-    static Engine()
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Init()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId), repo = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(repo, "Assets"))) repo = Path.GetDirectoryName(repo);
+        foreach (string f in Directory.GetFiles(Path.Combine(repo, "Assets"), "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(dir, Path.GetRelativePath(repo, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
+        }
+        Environment.SetEnvironmentVariable("UNITY_ASSETS_PATH", Path.Combine(dir, "Assets"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(dir, "save"));
         Environment.SetEnvironmentVariable("GAME_SERVER_PORT", ServerPort.ToString());
     }
 

@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// Lobby, part 2: pets, gacha, shop, bottle, TV and exit popup, options, social, coupon and the other buttons,
+// played through the example's lobby; then the rules they rest on.
+public class LobbyPopupTests : IDisposable
+{
+    static SceneMain Main => Singleton<SceneMain>.I;
+    static UserInfoData Info => Global_Manager.m_Player_Info;
+
+    // Each test plays a new install: the game's statics as a new process has them, before and after.
+    public LobbyPopupTests() => Dispose();
+
+    public void Dispose()
+    {
+        Global_Manager.m_Player_Info = new UserInfoData();
+        Global_Manager.m_Result_Data = null;
+        Global_Manager.m_Select_Stage = null;
+        Global_Manager.m_IsSceneChange = false;
+        typeof(SceneMain).GetField("m_Selected_Planet_Index", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
+        foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
+    }
+
+    // Starts the lobby and closes what opens on the way (intro, banner, more games, attendance) with the back key.
+    static void Lobby()
+    {
+        Play.Start("LobbyScene");
+        for (int i = 0; i < 15 && !(Main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && Main.m_PopupParent.childCount == 0); i++)
+            System.IO.File.AppendAllText("/tmp/lp2/dbg.txt", Play.Do("key Escape\nwait 1") + Main.m_UI_SATATE + " conn=" + Net_ST.I.IsConnect() + "\n");
+        Assert.Equal(0, Main.m_PopupParent.childCount);
+    }
+
+    // A player value as saved.
+    static string Val(string key)
+    {
+        var d = new Dictionary<string, string> { { key, null } };
+        Engine.Run(Net_ST.I.OFF_Load(d, null, false), () => true);
+        return d[key];
+    }
+
+    static string T(string korean) => STM.I.Trans(korean);
+
+    static void Own(int pet, int level) => Info.petInfo[pet] = new UserInfoData.PetInfo { isOpen = true, level = level };
+
+    static void Online(Action play) { using (Engine.Server()) play(); }
+
+    [Fact]
+    public void PetIsDeployedOntoAPlanetSlot()
+    {
+        Lobby();
+        Own(3, 1);
+        Main.m_Group_Planets.GetChild(0).GetComponent<Object_Planet>().RefreshPetSlot();
+        // The empty slot's arrow opens the list in select mode; a pet not met yet only gives a hint.
+        Play.Do("tap Group_Planets/0/m_Layer_Pet/0/화살표\nwait 1\ntap m_Pet_Table/2\nwait 1");
+        Assert.Contains(T("아직 만나지 못한 친구야"), Play.Screen());
+        Assert.Equal(-1, Info.petDeployInfoList[0]);
+        Play.Do("tap PopupOk_Custom(Clone)/m_BtnOk\nwait 1\ntap m_Pet_Table/3\nwait 1\ntap PopupPetList(Clone)/Close\nwait 2");
+        Assert.Equal("{\"InfoList\":[[0,3],[1,-1]]}", Val("pet_deploy_info"));
+        Assert.True(GameObject.Find("Group_Planets/0/m_Layer_Pet/0/팻").activeInHierarchy);
+        Assert.Null(GameObject.Find("Group_Planets/0/m_Layer_Pet/0/화살표"));
+    }
+
+    [Fact]
+    public void PetListShowsTheSkillBalloonAndLockedPets()
+    {
+        Lobby();
+        Own(1, 2);
+        Play.Do("tap Top/팻도감\nwait 1\ntap m_Pet_Table/1\nwait 1");
+        string s = Play.Screen(), balloon = GameObject.Find("PetInfoDummy(Clone)/Box/택스트").GetComponent<UILabel>().text;
+        Assert.Matches("10%.*" + T("다음 레벨") + ".*15%", balloon.Replace("\n", " "));
+        Assert.Equal("jam_2", GameObject.Find("PetInfoDummy(Clone)/Box/택스트/Icon1").GetComponent<UISprite>().spriteName);
+        Assert.Contains("m_Pet_Table/4/howToGetText: " + T("시작의 행성") + "\\n" + T("클리어"), s);
+        Assert.NotNull(GameObject.Find("m_Pet_Table/4/lockSprite"));
+        Assert.Null(GameObject.Find("m_Pet_Table/1/lockSprite"));
+        // A locked pet (won by clearing a planet) does nothing when tapped.
+        Assert.DoesNotContain("PopupOk", Play.Do("tap m_Pet_Table/4\nwait 1\nscreen"));
+    }
+
+    [Fact]
+    public void GachaDrawsForStarsAndDailyAfterAnAd()
+    {
+        Lobby();
+        Net_ST.I.INVEN_GEM = 150;
+        Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
+        Assert.Contains("m_Celebrate_Text: " + T("축하합니다"), Play.Screen());
+        Assert.Equal("50", Val("gem"));
+        int drawn = Info.petInfo.Single(p => p.Value.isOpen).Key;
+        Assert.Contains("[" + drawn + ",1,1]", Val("pet_info"));
+        // 50 stars are not enough for another: the offer to open the shop instead.
+        Assert.Contains(T("별이 부족해 상점으로 이동할까?"), Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap OnNormalGacha\nwait 1\nscreen"));
+        string ad = Play.Do("tap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1\ntap OnDailyGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
+        Assert.Contains("watched to the end", ad);
+        Assert.Equal(2, Info.petInfo.Values.Sum(p => p.level));
+        var next = new DateTime(long.Parse(Net_ST.I.LOADTEXT("DAILY_GACHA_TIME", "0"))) - DateTime.Now;
+        Assert.InRange(next.TotalHours, 19.9, 20);
+        // The next free draw waits: a countdown instead.
+        Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap OnDailyGacha\nwait 1");
+        Assert.Matches("19:59:\\d\\d", GameObject.Find("PopupOk_Custom(Clone)/m_smallTextLabel").GetComponent<UILabel>().text);
+    }
+
+    [Fact]
+    public void ShopSellsForAnAdForStarsAndNotForUnpaidMoney() => Online(() =>
+    {
+        Lobby();
+        Play.Do("tap Top/Show_Shop\nwait 1\ntap Item_1/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
+        Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x15", Play.Screen());
+        Assert.Equal("15", Val("gem"));
+        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1");
+        Assert.Matches(@"Item_1/priceText: (4:5\d|5:00)", Play.Screen());
+        Assert.False(GameObject.Find("Item_1/buyButton").GetComponent<UIButton>().enabled);
+
+        string money = Play.Do("tap Item_2/buyButton\nwait 1\nscreen");
+        Assert.Contains("not paid", money);
+        Assert.Contains("PopupOk(Clone)/m_textLabel: " + T("구매 실패"), money);
+        Assert.Equal(15, Net_ST.I.INVEN_GEM);
+
+        Net_ST.I.INVEN_GEM = 100;
+        Play.Do("tap PopupShopLite(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap 오른쪽탭\ntap Item_3/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
+        Assert.Equal("10", Val("heart"));
+        Assert.Equal("70", Val("gem"));
+
+        Assert.Contains("보상 15개를 받았습니다.", Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap Show_VideoAd\nwait 2\nscreen"));
+        Assert.Equal(85, Net_ST.I.INVEN_GEM);
+        Assert.Contains("Tapjoy: offerwall shown", Play.Do("tap PopupShopLite(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap Show_Tapjoy\nwait 2"));
+        Assert.Contains("PopupOk(Clone)/m_titleLabel: 결제 복구", Play.Do("tap Show_Restore\nwait 1\nscreen"));
+    });
+
+    [Fact]
+    public void BottleCrossesTheLobbyAndGivesARewardAfterTheAd() => Online(() =>
+    {
+        Lobby();
+        Transform bottle = GameObject.Find("Object_Bottle(Clone)").transform;
+        float x = bottle.localPosition.x;
+        Play.Do("wait 1");
+        Assert.NotEqual(x, bottle.localPosition.x);
+        // Declining the letter gives nothing.
+        Play.Do("tap Object_Bottle(Clone)/bottleObj\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1");
+        Assert.Equal(0, Main.m_PopupParent.childCount);
+        string s = Play.Do("tap Object_Bottle(Clone)/bottleObj\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen");
+        int n = int.Parse(Regex.Match(s, @"PopupOk_Reward\(Clone\)/m_textLabel: x(\d+)").Groups[1].Value);
+        string icon = GameObject.Find("PopupOk_Reward(Clone)/m_itemIcon").GetComponent<UISprite>().spriteName;
+        string key = new Dictionary<string, string> { { "icon_star", "gem" }, { "icon_heart", "heart" }, { "item_reset", "item_shuffle" }, { "item_hammer", "item_hammer" } }[icon];
+        Assert.Equal(key == "heart" ? 5 + n : n, int.Parse(Val(key)));
+        Assert.NotEqual("", Net_ST.I.LOADTEXT("LAST_BOTTLE_TIME", ""));
+    });
+
+    [Fact]
+    public void TvStripAndExitPopupShowTheServersGamesAndTheVisitReward() => Online(() =>
+    {
+        Lobby();
+        Play.Do("wait 3");
+        Assert.Equal("1", Net_ST.I.LOADTEXT("OFFERWALL_VER", ""));
+        foreach (string row in new[] { "Item_0", "Item_1" })
+            Assert.NotNull(GameObject.Find("Object_TV(Clone)/m_item_panel/m_item_table/" + row + "/poster").GetComponent<UITexture>().mainTexture);
+        Assert.True(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Banner")).Length >= 2);
+        Assert.Matches(@"OpenURL: market://details\?id=10000000\d&referrer=ow_", Play.Do("tap Object_TV(Clone)/m_item_panel/m_item_table/Item_0"));
+
+        Assert.Contains("m_textLabel: 게임을 종료 하시겠습니까?", Play.Do("key Escape\nwait 1\nscreen"));
+        Assert.Matches(@"OpenURL: market://details\?id=10000000\d", Play.Do("tap PopupExit(Clone)/m_item_panel/m_item_table/Item_1"));
+        // Back from our company's page more than 5 s after the click: 20 stars once a day.
+        var clickTime = typeof(ScriptPopupExit).GetField("m_clickTime", BindingFlags.Instance | BindingFlags.NonPublic);
+        ScriptPopupExit exit = GameObject.Find("PopupExit(Clone)").GetComponent<ScriptPopupExit>();
+        Play.Do("tap PopupExit(Clone)/Click_OUR_COMPANY");
+        clickTime.SetValue(exit, DateTime.Now.AddSeconds(-6));
+        Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x20", Play.Do("background 0\nwait 1\nscreen"));
+        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1");
+        Assert.Equal("20", Val("gem"));
+        Play.Do("tap PopupExit(Clone)/Click_OUR_COMPANY");
+        clickTime.SetValue(exit, DateTime.Now.AddSeconds(-6));
+        Assert.DoesNotContain("PopupOk_Reward", Play.Do("background 0\nwait 1\nscreen"));
+        Assert.Contains("Application.Quit", Play.Do("tap PopupExit(Clone)/m_BtnOk"));
+    });
+
+    [Fact]
+    public void OptionsToggleShowLabelsMailLinkAndReplayTheIntro() => Online(() =>
+    {
+        Lobby();
+        string s = Play.Do("tap Top/Show_Option\nwait 1\ntap Button_BGM\ntap Button_FX\ntap Button_NOTI\nwait 1\nscreen");
+        Assert.Contains("m_Label_version: Ver.1 (sv.", s);
+        Assert.Contains("m_Label_username: ID : " + Net_ST.I.m_LoginId, s);
+        Assert.Contains("Button_NOTI/OnOff텍스트: OFF", s);
+        Assert.False(STD.I.OPTION_BGM || STD.I.OPTION_FX || STD.I.OPTION_NOTI);
+        Assert.Matches("OpenURL: mailto:support@example.com\\?subject=.*" + Net_ST.I.m_LoginId, Play.Do("tap Button_Support"));
+        Assert.Contains("소셜 계정이 등록되었습니다.", Play.Do("tap Button_Social\nwait 1\nscreen"));
+        Assert.Equal("facebook", Net_ST.I.LOADTEXT("SOCIAL_TYPE", ""));
+        Play.Do("tap PopupOption(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap ShowIntro\nwait 2\ntap ShowIntro\nwait 1");
+        Assert.Single(GameObject.Find("PopupOption(Clone)").transform.GetComponentsInChildren<ScriptPopupSynopsis>());
+        Assert.True(Main.m_isReplayingIntro);
+        Play.Do("key Escape\nwait 4");
+        Assert.False(Main.m_isReplayingIntro);
+    });
+
+    [Fact]
+    public void SocialShareMediaMailNicknameRankingCouponAndRating() => Online(() =>
+    {
+        Lobby();
+        string s = Play.Do("tap Top/Show_Social\nwait 1\ntap Show_Achievement\ntap Show_Leaderboard\ntap PopupSocial(Clone)/Close\nwait 1\n" +
+            "tap Top/Show_Message\ntap Top/Click_Media\ntap Top/Click_Media");
+        foreach (string heard in new[] { "achievements UI", "leaderboard UI LeaderboardId", "Share: " + T("퍼즐 플래닛"), "OpenURL: https://www.youtube.com/", "OpenURL: https://www.facebook.com/" })
+            Assert.Contains(heard, s);
+        Assert.Contains("문의메일 발송성공", Play.Do("tap Top/Show_SandMail\nwait 1\ntype PopupText(Clone)/m_textInput 하트가 부족해요\ntap Button_OK\nwait 2\nscreen"));
+        // Ranking asks for a nickname first.
+        Play.Do("tap PopupOk(Clone)/m_BtnOk\nwait 1\ntap Top/Show_Ranking\nwait 1\ntype PopupText(Clone)/m_textInput 별지기\ntap Button_OK\nwait 2\ntap PopupOk(Clone)/m_BtnOk\nwait 1");
+        Assert.Equal("별지기", STD.I.m_myNick);
+        Assert.Contains("PopupRanking(Clone)/m_scoreLabel: 별지기 : ", Play.Do("tap Top/Show_Ranking\nwait 1\nscreen"));
+        // An empty coupon code is a wrong code.
+        Assert.Contains("쿠폰 번호가 올바르지 않습니다.", Play.Do("key Escape\nwait 1\ntap Top/Coupon\nwait 1\ntap Click_UseCoupon\nwait 1\nscreen"));
+        Play.Do("tap PopupCoupon(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\nkey Escape\nwait 1\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\nwait 1");
+        Assert.DoesNotContain("PopupFiveStar", Play.Screen());
+        Assert.Contains("OpenURL: market://details?id=", Play.Do("tap Top/Show_FiveStar\nwait 1\ntap Button_RATING\nwait 1"));
+        Assert.Equal("end", Net_ST.I.LOADTEXT("FIVE_STAR_VIEW", ""));
+    });
+
+    [Fact]
+    public void BootSchedulesTheHeartsFullPush()
+    {
+        foreach (bool noti in new[] { true, false })
+        {
+            Engine.Fresh();
+            Program.Register();
+            Net_ST.I.INVEN_HEART = 2;
+            STD.I.OPTION_NOTI = noti;
+            Player.LoadScene("CiScene");
+            string boot = Play.Do("wait 1");
+            Assert.Contains("Notifications: all cancelled", boot);
+            Assert.Equal(noti, Regex.IsMatch(boot, @"Notifications: scheduled heart_full in (539\d|5400) s"));
+        }
+    }
+
+    // Rules ---------------------------------------------------------------------------------------------------
+
+    [Fact]
+    public void GachaDrawsOnlyPetsBelowTheirLevelCapAndStopsWhenAllAreAtIt()
+    {
+        Lobby();
+        Own(1, 5); Own(2, 4); Own(3, 5);
+        Net_ST.I.INVEN_GEM = 300;
+        Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
+        Assert.Contains("m_Pet_Name: Kitty", Play.Screen());
+        Assert.Equal(5, Info.petInfo[2].level);
+        Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap PopupPetList(Clone)/Close\nwait 2\ntap Top/팻도감\nwait 1\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
+        Assert.DoesNotContain("PopupOk_Custom", Play.Screen());
+        Assert.Equal(200, Net_ST.I.INVEN_GEM);
+    }
+
+    [Fact]
+    public void ShopRefusesShortStarsAddsFreeHeartHoursAndCountsDownTheAdItem()
+    {
+        Lobby();
+        Net_ST.I.INVEN_GEM = 50;
+        Play.Do("tap Top/Show_Shop_Heart\nwait 1\ntap Item_6/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 1");
+        Assert.Contains("m_textLabel: " + T("별이 부족해!"), Play.Screen());
+        Assert.Equal("50", Val("gem"));
+        Net_ST.I.INVEN_GEM = 120;
+        for (int i = 0; i < 2; i++)
+            Play.Do("tap PopupOk(Clone)/m_BtnOk\ntap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap Item_6/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 1");
+        Assert.Equal("0", Val("gem"));
+        Assert.Matches("\\{\"Info\":\\[\".+\",\"2\"\\]\\}", Val("item_heartFreeCount"));
+        Assert.True(Singleton<CheckHeartFree>.I.isFree);
+        // The ad item: "free" when due, minutes and seconds while it waits.
+        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap 왼쪽탭\nwait 1");
+        Assert.Contains("Item_1/priceText: " + T("무료"), Play.Screen());
+        Global_Manager.m_Shop_Item_Res[0].nextShowTime = DateTime.Now.AddSeconds(90).Ticks;
+        Assert.Matches(@"Item_1/priceText: 1:(29|30)", Play.Do("wait 0.1\nscreen"));
+        Assert.Equal(DateTime.Now.AddSeconds(90).Ticks, long.Parse(Net_ST.I.LOADTEXT("FREE_AD_1_NEXTSHOW", "0")), (double)TimeSpan.TicksPerSecond);
+    }
+
+    [Fact]
+    public void BottleRewardsFollowTheirWeights() => Online(() =>
+    {
+        Lobby();
+        var show = typeof(SceneMain).GetMethod("Show_BottleAD", BindingFlags.Instance | BindingFlags.NonPublic);
+        var keys = new[] { ShopItemType.Shuffle, ShopItemType.Hammer, ShopItemType.Star, ShopItemType.Heart };
+        var tally = new Dictionary<string, int>();
+        const int rolls = 500;
+        for (int i = 0; i < rolls; i++)
+        {
+            int[] before = keys.Select(k => int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(k)))).ToArray();
+            show.Invoke(Main, null);   // the ad, the roll and the save run at once
+            int k = Enumerable.Range(0, keys.Length).Single(j => int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(keys[j]))) != before[j]);
+            string got = keys[k] + " " + (int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(keys[k]))) - before[k]);
+            tally[got] = tally.GetValueOrDefault(got) + 1;
+            if (i % 50 == 49) { for (int c = 0; c < Main.m_PopupParent.childCount; c++) UnityEngine.Object.Destroy(Main.m_PopupParent.GetChild(c).gameObject); Play.Do("wait 0.1"); }
+        }
+        // Every prize comes up; the heart (weight 20 of 100) about a fifth of the time.
+        Assert.Equal(SceneMain.BottleResult.Select(r => r.Value.Key + " " + r.Value.Value).OrderBy(x => x), tally.Keys.OrderBy(x => x));
+        Assert.InRange(tally["Heart 1"], 60, 140);
+    });
+
+    [Fact]
+    public void CouponAnswersEachShowTheirPopup() => Online(() =>
+    {
+        Lobby();
+        Play.Do("tap Top/Coupon\nwait 1");
+        foreach (var (code, text) in new[] { ("welcome-2024", "쿠폰이 정상 등록 되었습니다."), ("WELCOME2024", "이미 사용된 쿠폰입니다"),
+            ("PREORDER1", "쿠폰이 정상 등록"), ("PREORDER2", "다른 [봄맞이 이벤트] 사전예약쿠폰을 이미 사용하셨습니다."),
+            ("EVENTA", "쿠폰이 정상 등록"), ("EVENTB", "같은 종류의 쿠폰을 이미 사용하셨습니다."), ("OLDCOUPON", "쿠폰의 유효기간이 만료되었습니다.") })
+            Assert.Contains(text, Play.Do("type m_textbox_coupon_id " + code + "\ntap Click_UseCoupon\nwait 1\nscreen\ntap PopupCoupon(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1"));
+    });
+
+    [Fact]
+    public void OptionsPersistAndTheLobbyMusicFollowsThem()
+    {
+        Lobby();
+        Play.Do("wait 1");
+        Assert.True(SoundManager.IsPlayingSound("bgm_lobby"));
+        Play.Do("tap Top/Show_Option\nwait 1\ntap Button_BGM\ntap Button_FX\nwait 1");
+        // Next start, with the same saves: no lobby music and no effects.
+        Player.Reset();
+        Program.Register();
+        Player.LoadScene("LobbyScene");
+        Play.Do("wait 3");
+        Assert.False(STD.I.OPTION_BGM || STD.I.OPTION_FX);
+        Assert.True(STD.I.OPTION_NOTI);
+        Assert.DoesNotContain(SoundManager.GetPlayingSpeaker("bgm_lobby"), s => s != null);   // (speakers of the last run are gone)
+        Assert.Null(SoundManager.PlayEffectSound("Effect_Loading"));
+    }
+}
