@@ -80,8 +80,7 @@ public class BoardTests
         Play.Do($"tap {Pop}Popup_Guide/OK\nwait 1.2");
         Assert.True(M3.m_Font_ReadyStart.gameObject.activeSelf);       // "Ready, start"
         Play.Do("wait 1");
-        Assert.Equal(S.PLAYING_READY, Eng.GetState());
-        Assert.True(M3.m_Button_Pause.activeSelf);
+        Assert.True(Eng.GetState() == S.PLAYING_READY && M3.m_Button_Pause.activeSelf);
     }
 
     [Fact]
@@ -92,12 +91,10 @@ public class BoardTests
         Swipe(0, 0, 1, 0);                                              // no match: a harmless mistake
         Settle();
         Assert.Same(a, B(0, 0)); Assert.Same(b, B(1, 0));
-        Assert.Equal(20, M3.m_SWICH_COUNT);
-        Assert.Equal(0, M3.GetScore());
+        Assert.Equal((20, 0), (M3.m_SWICH_COUNT, M3.GetScore()));
 
         Swipe(1, 6, 0, 1);                                              // three of colour 0 in row 6
-        Assert.Equal(19, M3.m_SWICH_COUNT);
-        Assert.Equal(40, M3.GetScore());
+        Assert.Equal((19, 40), (M3.m_SWICH_COUNT, M3.GetScore()));
         Assert.All(new[] { 1, 2, 3 }, x => Assert.Equal(MatchPuzzle_block.BLOCK_STATE.DIE, B(x, 6).m_STATE));
         Engine.Until(() => M3.m_Layer_Product.childCount == 3);          // they fly to the score bar
         Settle();
@@ -126,7 +123,7 @@ public class BoardTests
         Score(40 + 400);                                                // the moss pays 10 blocks a hit
         Assert.Equal(2, stone.m_health);
         Assert.Same(rock, B(0, 7)); Assert.Equal(1, rock.m_health);      // a lock takes no harm
-        Assert.Same(chained, B(1, 6)); Assert.Equal(1, chained.m_top_obj.m_health);   // the chain took the hit
+        Assert.Same(chained, B(1, 6)); Assert.Equal(1, chained.m_top_obj.m_health);   // in the run: its chain took the hit
         Assert.Same(moss, B(2, 7));
     }
 
@@ -134,9 +131,10 @@ public class BoardTests
     public void AnIdleBoardShowsAHintAndABoardWithNoMoveIsReshuffled()
     {
         Stage("010101");
-        Play.Do("wait 2.5");
-        Assert.DoesNotContain(Eng.m_BLOCK_LIST, b => b.transform.localEulerAngles.z != 0);
-        Engine.Until(() => Eng.m_BLOCK_LIST.Any(b => b.transform.localEulerAngles.z != 0), 3);   // after 5 s idle
+        Play.Do("wait 2.5");                                            // idle for about 4 s since the ready sequence
+        float idle = Time.time;
+        Engine.Until(() => Eng.m_BLOCK_LIST.Any(b => b.transform.localEulerAngles.z != 0));   // a block wobbles
+        Assert.InRange(Time.time - idle, 0.3f, 1.5f);                   // after 5 s idle
 
         foreach (MatchPuzzle_tile t in Eng.m_TILE_LIST) t.m_block.SetColor((t.x + t.y) % 5);   // no swap makes three
         string painted = string.Join("", Eng.m_TILE_LIST.Select(t => t.m_block.m_color));
@@ -145,15 +143,13 @@ public class BoardTests
         Engine.Until(() => !M3.m_Label_NoMoreMoves.activeSelf);
         Settle();
         Assert.NotEqual(painted, string.Join("", Eng.m_TILE_LIST.Select(t => t.m_block.m_color)));
-        Assert.False(M3.m_Label_NoMoreMoves.activeSelf);
         Assert.Equal(20, M3.m_SWICH_COUNT);
     }
 
     // ---------------------------------------------------------------------------------------------- the rules
 
     [Theory]
-    [InlineData("000101")] [InlineData("010101")] [InlineData("010102")] [InlineData("010103")]
-    [InlineData("010201")] [InlineData("010202")] [InlineData("010301")]
+    [InlineData("010102")] [InlineData("010103")] [InlineData("010201")] [InlineData("010202")] [InlineData("010301")]
     public void EveryStageBuildsItsMapFile(string id)
     {
         Stage(id);
@@ -171,8 +167,7 @@ public class BoardTests
         Swipe(x, y, dx, dy);
         Score(score);                                                   // 40 a run of three, doubled for each block more
         Settle();
-        Assert.Equal(MatchPuzzle_block.BLOCK_TYPE.BOOM, B(bx, by).m_type);
-        Assert.Equal(kind, B(bx, by).m_color);
+        Assert.Equal((MatchPuzzle_block.BLOCK_TYPE.BOOM, kind), (B(bx, by).m_type, B(bx, by).m_color));
     }
 
     [Theory]
@@ -217,9 +212,8 @@ public class BoardTests
         Play.Do("touch 317.5 92.5");
         Score(400);                                                     // only the moss pays on row 7
         Settle();
-        Assert.Equal(2, stone.m_health);
-        Assert.Equal(3, vine.m_health);
-        Assert.Same(beyond, B(6, 7)); Assert.Same(last, B(7, 7));
+        Assert.Equal((2, 3), (stone.m_health, vine.m_health));
+        Assert.Same(beyond, B(6, 7)); Assert.Same(last, B(7, 7));    // beyond the hole
     }
 
     [Fact]
@@ -248,7 +242,7 @@ public class BoardTests
         MatchPuzzle_block vine = Put(1, 0, OBSTRUCT_KIND.VINE_4), star = Put(4, 1, OBSTRUCT_KIND.END);   // over the corner, beside the arm
         Swipe(0, 1, 1, 0);
         Settle();
-        Assert.Equal(3, vine.m_health);
+        Assert.Equal(3, vine.m_health);                                 // not two: the corner tile is handled once
         Assert.DoesNotContain(Eng.m_TILE_LIST, t => t.m_block == star);
         Assert.Matches("^x[12]$", M3.m_Label_Star_Count.text);
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -50,10 +51,28 @@ static class Engine
         Assert.True(done(), "not done in time");
     }
 
+    /// <summary>A new install: no save, a fresh engine.</summary>
     public static void Fresh()
     {
         foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
         Player.Reset();
+    }
+
+    /// <summary>The game's statics as a new process starts with them (the test classes' constructors call it).</summary>
+    public static void NewProcess()
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+        Global_Manager.m_Player_Info = new UserInfoData();
+        (Global_Manager.m_Result_Data, Global_Manager.m_Select_Stage) = (null, null);
+        Global_Manager.m_IsSceneChange = Global_Manager.m_IsScrollPlanetView = Tutorial_Manager.isReward = false;
+        typeof(Global_Manager).GetField("m_guide_info", statics).SetValue(null, null);
+        typeof(SceneMain).GetField("m_Selected_Planet_Index", statics).SetValue(null, -1);
+        ((IList)typeof(SoundManager).GetField("speakerList", statics).GetValue(null)).Clear();
+        STD.I.m_isView_MainNotice = STD.I.m_isView_MainOthergame = STD.I.m_isView_MainAttendance = VIEW_STATE.NONE;
+        STD.I.m_myNick = string.Empty;
+        foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
+        Net_ST.I.SetDisConnect();
+        Net_ST.I.ACCOUNT_Init();
     }
 
     public static void Run(IEnumerator routine, Func<bool> done, float seconds = 10f)

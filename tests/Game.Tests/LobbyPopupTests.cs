@@ -20,11 +20,11 @@ public class LobbyPopupTests : IDisposable
     public void Dispose()
     {
         Global_Manager.m_Player_Info = new UserInfoData();
-        Global_Manager.m_Result_Data = null;
-        Global_Manager.m_Select_Stage = null;
-        Global_Manager.m_IsSceneChange = false;
+        Global_Manager.m_Result_Data = null; Global_Manager.m_Select_Stage = null; Global_Manager.m_IsSceneChange = false;
         typeof(SceneMain).GetField("m_Selected_Planet_Index", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
         foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
+        Net_ST.I.SetDisConnect(); Net_ST.I.ACCOUNT_Init();
+        STD.I.m_myNick = string.Empty;
     }
 
     // Starts the lobby and closes what opens on the way (intro, banner, more games, attendance) with the back key.
@@ -32,22 +32,17 @@ public class LobbyPopupTests : IDisposable
     {
         Play.Start("LobbyScene");
         for (int i = 0; i < 15 && !(Main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && Main.m_PopupParent.childCount == 0); i++)
-            System.IO.File.AppendAllText("/tmp/lp2/dbg.txt", Play.Do("key Escape\nwait 1") + Main.m_UI_SATATE + " conn=" + Net_ST.I.IsConnect() + "\n");
+            Play.Do("key Escape\nwait 1");
         Assert.Equal(0, Main.m_PopupParent.childCount);
     }
 
     // A player value as saved.
-    static string Val(string key)
-    {
-        var d = new Dictionary<string, string> { { key, null } };
-        Engine.Run(Net_ST.I.OFF_Load(d, null, false), () => true);
-        return d[key];
-    }
-
+    static string Val(string key) { var d = new Dictionary<string, string> { { key, null } }; Engine.Run(Net_ST.I.OFF_Load(d, null, false), () => true); return d[key]; }
+    static readonly ShopItemType[] Prizes = { ShopItemType.Shuffle, ShopItemType.Hammer, ShopItemType.Star, ShopItemType.Heart };
+    static int Num(ShopItemType type) => int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(type)));
     static string T(string korean) => STM.I.Trans(korean);
-
+    static string Label(string path) => GameObject.Find(path).GetComponent<UILabel>().text;
     static void Own(int pet, int level) => Info.petInfo[pet] = new UserInfoData.PetInfo { isOpen = true, level = level };
-
     static void Online(Action play) { using (Engine.Server()) play(); }
 
     [Fact]
@@ -57,8 +52,7 @@ public class LobbyPopupTests : IDisposable
         Own(3, 1);
         Main.m_Group_Planets.GetChild(0).GetComponent<Object_Planet>().RefreshPetSlot();
         // The empty slot's arrow opens the list in select mode; a pet not met yet only gives a hint.
-        Play.Do("tap Group_Planets/0/m_Layer_Pet/0/화살표\nwait 1\ntap m_Pet_Table/2\nwait 1");
-        Assert.Contains(T("아직 만나지 못한 친구야"), Play.Screen());
+        Assert.Contains(T("아직 만나지 못한 친구야"), Play.Do("tap Group_Planets/0/m_Layer_Pet/0/화살표\nwait 1\ntap m_Pet_Table/2\nwait 1\nscreen"));
         Assert.Equal(-1, Info.petDeployInfoList[0]);
         Play.Do("tap PopupOk_Custom(Clone)/m_BtnOk\nwait 1\ntap m_Pet_Table/3\nwait 1\ntap PopupPetList(Clone)/Close\nwait 2");
         Assert.Equal("{\"InfoList\":[[0,3],[1,-1]]}", Val("pet_deploy_info"));
@@ -71,13 +65,11 @@ public class LobbyPopupTests : IDisposable
     {
         Lobby();
         Own(1, 2);
-        Play.Do("tap Top/팻도감\nwait 1\ntap m_Pet_Table/1\nwait 1");
-        string s = Play.Screen(), balloon = GameObject.Find("PetInfoDummy(Clone)/Box/택스트").GetComponent<UILabel>().text;
-        Assert.Matches("10%.*" + T("다음 레벨") + ".*15%", balloon.Replace("\n", " "));
+        string s = Play.Do("tap Top/팻도감\nwait 1\ntap m_Pet_Table/1\nwait 1\nscreen");
+        Assert.Matches("10%.*" + T("다음 레벨") + ".*15%", Label("PetInfoDummy(Clone)/Box/택스트").Replace("\n", " "));
         Assert.Equal("jam_2", GameObject.Find("PetInfoDummy(Clone)/Box/택스트/Icon1").GetComponent<UISprite>().spriteName);
         Assert.Contains("m_Pet_Table/4/howToGetText: " + T("시작의 행성") + "\\n" + T("클리어"), s);
-        Assert.NotNull(GameObject.Find("m_Pet_Table/4/lockSprite"));
-        Assert.Null(GameObject.Find("m_Pet_Table/1/lockSprite"));
+        Assert.True(GameObject.Find("m_Pet_Table/4/lockSprite") != null && GameObject.Find("m_Pet_Table/1/lockSprite") == null);
         // A locked pet (won by clearing a planet) does nothing when tapped.
         Assert.DoesNotContain("PopupOk", Play.Do("tap m_Pet_Table/4\nwait 1\nscreen"));
     }
@@ -87,44 +79,36 @@ public class LobbyPopupTests : IDisposable
     {
         Lobby();
         Net_ST.I.INVEN_GEM = 150;
-        Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
-        Assert.Contains("m_Celebrate_Text: " + T("축하합니다"), Play.Screen());
+        Assert.Contains("m_Celebrate_Text: " + T("축하합니다"),
+            Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen"));
         Assert.Equal("50", Val("gem"));
-        int drawn = Info.petInfo.Single(p => p.Value.isOpen).Key;
-        Assert.Contains("[" + drawn + ",1,1]", Val("pet_info"));
+        Assert.Contains("[" + Info.petInfo.Single(p => p.Value.isOpen).Key + ",1,1]", Val("pet_info"));
         // 50 stars are not enough for another: the offer to open the shop instead.
         Assert.Contains(T("별이 부족해 상점으로 이동할까?"), Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap OnNormalGacha\nwait 1\nscreen"));
-        string ad = Play.Do("tap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1\ntap OnDailyGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
-        Assert.Contains("watched to the end", ad);
+        Assert.Contains("watched to the end", Play.Do("tap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1\ntap OnDailyGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2"));
         Assert.Equal(2, Info.petInfo.Values.Sum(p => p.level));
-        var next = new DateTime(long.Parse(Net_ST.I.LOADTEXT("DAILY_GACHA_TIME", "0"))) - DateTime.Now;
-        Assert.InRange(next.TotalHours, 19.9, 20);
+        Assert.InRange((new DateTime(long.Parse(Net_ST.I.LOADTEXT("DAILY_GACHA_TIME", "0"))) - DateTime.Now).TotalHours, 19.9, 20);
         // The next free draw waits: a countdown instead.
         Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap OnDailyGacha\nwait 1");
-        Assert.Matches("19:59:\\d\\d", GameObject.Find("PopupOk_Custom(Clone)/m_smallTextLabel").GetComponent<UILabel>().text);
+        Assert.Matches("19:59:\\d\\d", Label("PopupOk_Custom(Clone)/m_smallTextLabel"));
     }
 
     [Fact]
     public void ShopSellsForAnAdForStarsAndNotForUnpaidMoney() => Online(() =>
     {
         Lobby();
-        Play.Do("tap Top/Show_Shop\nwait 1\ntap Item_1/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
-        Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x15", Play.Screen());
+        Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x15",
+            Play.Do("tap Top/Show_Shop\nwait 1\ntap Item_1/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen"));
         Assert.Equal("15", Val("gem"));
-        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1");
-        Assert.Matches(@"Item_1/priceText: (4:5\d|5:00)", Play.Screen());
+        Assert.Matches(@"Item_1/priceText: (4:5\d|5:00)", Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\nscreen"));
         Assert.False(GameObject.Find("Item_1/buyButton").GetComponent<UIButton>().enabled);
-
         string money = Play.Do("tap Item_2/buyButton\nwait 1\nscreen");
         Assert.Contains("not paid", money);
         Assert.Contains("PopupOk(Clone)/m_textLabel: " + T("구매 실패"), money);
         Assert.Equal(15, Net_ST.I.INVEN_GEM);
-
         Net_ST.I.INVEN_GEM = 100;
         Play.Do("tap PopupShopLite(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap 오른쪽탭\ntap Item_3/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
-        Assert.Equal("10", Val("heart"));
-        Assert.Equal("70", Val("gem"));
-
+        Assert.Equal(("10", "70"), (Val("heart"), Val("gem")));
         Assert.Contains("보상 15개를 받았습니다.", Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap Show_VideoAd\nwait 2\nscreen"));
         Assert.Equal(85, Net_ST.I.INVEN_GEM);
         Assert.Contains("Tapjoy: offerwall shown", Play.Do("tap PopupShopLite(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap Show_Tapjoy\nwait 2"));
@@ -138,15 +122,13 @@ public class LobbyPopupTests : IDisposable
         Transform bottle = GameObject.Find("Object_Bottle(Clone)").transform;
         float x = bottle.localPosition.x;
         Play.Do("wait 1");
-        Assert.NotEqual(x, bottle.localPosition.x);
+        Assert.NotEqual(x, bottle.localPosition.x);   // it drifts across
         // Declining the letter gives nothing.
         Play.Do("tap Object_Bottle(Clone)/bottleObj\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1");
         Assert.Equal(0, Main.m_PopupParent.childCount);
+        int[] before = Prizes.Select(Num).ToArray();
         string s = Play.Do("tap Object_Bottle(Clone)/bottleObj\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen");
-        int n = int.Parse(Regex.Match(s, @"PopupOk_Reward\(Clone\)/m_textLabel: x(\d+)").Groups[1].Value);
-        string icon = GameObject.Find("PopupOk_Reward(Clone)/m_itemIcon").GetComponent<UISprite>().spriteName;
-        string key = new Dictionary<string, string> { { "icon_star", "gem" }, { "icon_heart", "heart" }, { "item_reset", "item_shuffle" }, { "item_hammer", "item_hammer" } }[icon];
-        Assert.Equal(key == "heart" ? 5 + n : n, int.Parse(Val(key)));
+        Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x" + Prizes.Select((t, j) => Num(t) - before[j]).Sum(), s);
         Assert.NotEqual("", Net_ST.I.LOADTEXT("LAST_BOTTLE_TIME", ""));
     });
 
@@ -158,9 +140,8 @@ public class LobbyPopupTests : IDisposable
         Assert.Equal("1", Net_ST.I.LOADTEXT("OFFERWALL_VER", ""));
         foreach (string row in new[] { "Item_0", "Item_1" })
             Assert.NotNull(GameObject.Find("Object_TV(Clone)/m_item_panel/m_item_table/" + row + "/poster").GetComponent<UITexture>().mainTexture);
-        Assert.True(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Banner")).Length >= 2);
+        Assert.True(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Banner")).Length >= 2);   // the icons, cached
         Assert.Matches(@"OpenURL: market://details\?id=10000000\d&referrer=ow_", Play.Do("tap Object_TV(Clone)/m_item_panel/m_item_table/Item_0"));
-
         Assert.Contains("m_textLabel: 게임을 종료 하시겠습니까?", Play.Do("key Escape\nwait 1\nscreen"));
         Assert.Matches(@"OpenURL: market://details\?id=10000000\d", Play.Do("tap PopupExit(Clone)/m_item_panel/m_item_table/Item_1"));
         // Back from our company's page more than 5 s after the click: 20 stars once a day.
@@ -169,9 +150,8 @@ public class LobbyPopupTests : IDisposable
         Play.Do("tap PopupExit(Clone)/Click_OUR_COMPANY");
         clickTime.SetValue(exit, DateTime.Now.AddSeconds(-6));
         Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x20", Play.Do("background 0\nwait 1\nscreen"));
-        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1");
+        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap PopupExit(Clone)/Click_OUR_COMPANY");
         Assert.Equal("20", Val("gem"));
-        Play.Do("tap PopupExit(Clone)/Click_OUR_COMPANY");
         clickTime.SetValue(exit, DateTime.Now.AddSeconds(-6));
         Assert.DoesNotContain("PopupOk_Reward", Play.Do("background 0\nwait 1\nscreen"));
         Assert.Contains("Application.Quit", Play.Do("tap PopupExit(Clone)/m_BtnOk"));
@@ -189,6 +169,7 @@ public class LobbyPopupTests : IDisposable
         Assert.Matches("OpenURL: mailto:support@example.com\\?subject=.*" + Net_ST.I.m_LoginId, Play.Do("tap Button_Support"));
         Assert.Contains("소셜 계정이 등록되었습니다.", Play.Do("tap Button_Social\nwait 1\nscreen"));
         Assert.Equal("facebook", Net_ST.I.LOADTEXT("SOCIAL_TYPE", ""));
+        // A second tap while the intro replays is ignored.
         Play.Do("tap PopupOption(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\ntap ShowIntro\nwait 2\ntap ShowIntro\nwait 1");
         Assert.Single(GameObject.Find("PopupOption(Clone)").transform.GetComponentsInChildren<ScriptPopupSynopsis>());
         Assert.True(Main.m_isReplayingIntro);
@@ -211,6 +192,7 @@ public class LobbyPopupTests : IDisposable
         Assert.Contains("PopupRanking(Clone)/m_scoreLabel: 별지기 : ", Play.Do("tap Top/Show_Ranking\nwait 1\nscreen"));
         // An empty coupon code is a wrong code.
         Assert.Contains("쿠폰 번호가 올바르지 않습니다.", Play.Do("key Escape\nwait 1\ntap Top/Coupon\nwait 1\ntap Click_UseCoupon\nwait 1\nscreen"));
+        // The rating popup comes on the fifth call.
         Play.Do("tap PopupCoupon(Clone)/PopupOk(Clone)/m_BtnOk\nwait 1\nkey Escape\nwait 1\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\ntap Top/Show_FiveStar\nwait 1");
         Assert.DoesNotContain("PopupFiveStar", Play.Screen());
         Assert.Contains("OpenURL: market://details?id=", Play.Do("tap Top/Show_FiveStar\nwait 1\ntap Button_RATING\nwait 1"));
@@ -218,12 +200,11 @@ public class LobbyPopupTests : IDisposable
     });
 
     [Fact]
-    public void BootSchedulesTheHeartsFullPush()
+    public void BootSchedulesTheHeartsFullPushUnlessNotificationsAreOff()
     {
         foreach (bool noti in new[] { true, false })
         {
-            Engine.Fresh();
-            Program.Register();
+            Engine.Fresh(); Program.Register();
             Net_ST.I.INVEN_HEART = 2;
             STD.I.OPTION_NOTI = noti;
             Player.LoadScene("CiScene");
@@ -241,8 +222,7 @@ public class LobbyPopupTests : IDisposable
         Lobby();
         Own(1, 5); Own(2, 4); Own(3, 5);
         Net_ST.I.INVEN_GEM = 300;
-        Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2");
-        Assert.Contains("m_Pet_Name: Kitty", Play.Screen());
+        Assert.Contains("m_Pet_Name: Kitty", Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen"));
         Assert.Equal(5, Info.petInfo[2].level);
         Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap PopupPetList(Clone)/Close\nwait 2\ntap Top/팻도감\nwait 1\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
         Assert.DoesNotContain("PopupOk_Custom", Play.Screen());
@@ -254,8 +234,7 @@ public class LobbyPopupTests : IDisposable
     {
         Lobby();
         Net_ST.I.INVEN_GEM = 50;
-        Play.Do("tap Top/Show_Shop_Heart\nwait 1\ntap Item_6/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 1");
-        Assert.Contains("m_textLabel: " + T("별이 부족해!"), Play.Screen());
+        Assert.Contains("m_textLabel: " + T("별이 부족해!"), Play.Do("tap Top/Show_Shop_Heart\nwait 1\ntap Item_6/buyButton\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 1\nscreen"));
         Assert.Equal("50", Val("gem"));
         Net_ST.I.INVEN_GEM = 120;
         for (int i = 0; i < 2; i++)
@@ -263,9 +242,8 @@ public class LobbyPopupTests : IDisposable
         Assert.Equal("0", Val("gem"));
         Assert.Matches("\\{\"Info\":\\[\".+\",\"2\"\\]\\}", Val("item_heartFreeCount"));
         Assert.True(Singleton<CheckHeartFree>.I.isFree);
-        // The ad item: "free" when due, minutes and seconds while it waits.
-        Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap 왼쪽탭\nwait 1");
-        Assert.Contains("Item_1/priceText: " + T("무료"), Play.Screen());
+        // The ad item: "free" when due, minutes and seconds while it waits (saved).
+        Assert.Contains("Item_1/priceText: " + T("무료"), Play.Do("tap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap 왼쪽탭\nwait 1\nscreen"));
         Global_Manager.m_Shop_Item_Res[0].nextShowTime = DateTime.Now.AddSeconds(90).Ticks;
         Assert.Matches(@"Item_1/priceText: 1:(29|30)", Play.Do("wait 0.1\nscreen"));
         Assert.Equal(DateTime.Now.AddSeconds(90).Ticks, long.Parse(Net_ST.I.LOADTEXT("FREE_AD_1_NEXTSHOW", "0")), (double)TimeSpan.TicksPerSecond);
@@ -276,15 +254,13 @@ public class LobbyPopupTests : IDisposable
     {
         Lobby();
         var show = typeof(SceneMain).GetMethod("Show_BottleAD", BindingFlags.Instance | BindingFlags.NonPublic);
-        var keys = new[] { ShopItemType.Shuffle, ShopItemType.Hammer, ShopItemType.Star, ShopItemType.Heart };
         var tally = new Dictionary<string, int>();
-        const int rolls = 500;
-        for (int i = 0; i < rolls; i++)
+        for (int i = 0; i < 500; i++)
         {
-            int[] before = keys.Select(k => int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(k)))).ToArray();
+            int[] before = Prizes.Select(Num).ToArray();
             show.Invoke(Main, null);   // the ad, the roll and the save run at once
-            int k = Enumerable.Range(0, keys.Length).Single(j => int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(keys[j]))) != before[j]);
-            string got = keys[k] + " " + (int.Parse(Val(ScriptPopupShopLite.ShopItemTypeToString(keys[k]))) - before[k]);
+            int[] gain = Prizes.Select((t, j) => Num(t) - before[j]).ToArray();
+            string got = Prizes[Array.FindIndex(gain, g => g != 0)] + " " + gain.Sum();
             tally[got] = tally.GetValueOrDefault(got) + 1;
             if (i % 50 == 49) { for (int c = 0; c < Main.m_PopupParent.childCount; c++) UnityEngine.Object.Destroy(Main.m_PopupParent.GetChild(c).gameObject); Play.Do("wait 0.1"); }
         }
@@ -312,9 +288,7 @@ public class LobbyPopupTests : IDisposable
         Assert.True(SoundManager.IsPlayingSound("bgm_lobby"));
         Play.Do("tap Top/Show_Option\nwait 1\ntap Button_BGM\ntap Button_FX\nwait 1");
         // Next start, with the same saves: no lobby music and no effects.
-        Player.Reset();
-        Program.Register();
-        Player.LoadScene("LobbyScene");
+        Player.Reset(); Program.Register(); Player.LoadScene("LobbyScene");
         Play.Do("wait 3");
         Assert.False(STD.I.OPTION_BGM || STD.I.OPTION_FX);
         Assert.True(STD.I.OPTION_NOTI);

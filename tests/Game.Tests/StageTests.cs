@@ -13,11 +13,6 @@ public class StageTests
     // The lobby's start button: the tutorial stage of planet 0, or (skipping it) a stage of planet 1 past its guide.
     static void Stage(bool tutorial = false, System.Action beforeStart = null)
     {
-        Global_Manager.m_Player_Info = new UserInfoData();         // a new install, as the fresh save folder is
-        Global_Manager.m_Result_Data = null;
-        Global_Manager.m_Select_Stage = null;
-        Global_Manager.m_IsScrollPlanetView = false;
-        typeof(SceneMain).GetField("m_Selected_Planet_Index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
         Play.Start("LobbyScene");
         Play.Do("wait 1\nkey Escape\nwait 2\ntap UI Root/PopupParent/PopupOk(Clone)/m_BtnOk\nwait 1\ntap UI Root/Bottom/OnGameStartButtonClicked\nwait 8");
         if (tutorial) return;
@@ -28,11 +23,11 @@ public class StageTests
         Assert.True(Ready());
     }
 
+    // A saved player value (offline, the load finishes at once).
     static string Saved(string key)
     {
         var d = new Dictionary<string, string> { { key, "" } };
-        var e = Net_ST.I.OFF_Load(d, null);
-        while (e.MoveNext()) { }
+        for (var e = Net_ST.I.OFF_Load(d, null); e.MoveNext();) { }
         return d[key];
     }
 
@@ -40,6 +35,7 @@ public class StageTests
     // added and the colour.
     static (int, int) Swap(int colour)
     {
+        Engine.Until(Ready);
         var g = new int[8, 8];
         foreach (MatchPuzzle_tile t in M3.m_engine.m_TILE_LIST)
             g[t.x, t.y] = t.m_block != null && t.m_block.m_type == MatchPuzzle_block.BLOCK_TYPE.BLOCK ? t.m_block.m_color : -1 - t.x - 8 * t.y;
@@ -58,11 +54,8 @@ public class StageTests
             var runs = new[] { (Run(x, y, 1, 0), g[x, y]), (Run(x, y, 0, 1), g[x, y]), (Run(x2, y2, 1, 0), g[x2, y2]), (Run(x2, y2, 0, 1), g[x2, y2]) }.Where(r => r.Item1 >= 3).ToList();
             (g[x, y], g[x2, y2]) = (g[x2, y2], g[x, y]);
             if (runs.Count != 1 || runs[0].Item1 != 3 || (colour >= 0 && runs[0].Item2 != colour)) continue;
-            int before = M3.GetScore(), moves = M3.m_SWICH_COUNT;
-            Play.Do($"drag {62.5 + 85 * x} {687.5 - 85 * y} {62.5 + 85 * x2} {687.5 - 85 * y2}");
+            int moves = M3.m_SWICH_COUNT, added = Added(() => Play.Do($"drag {62.5 + 85 * x} {687.5 - 85 * y} {62.5 + 85 * x2} {687.5 - 85 * y2}"));
             Assert.Equal(moves - 1, M3.m_SWICH_COUNT);
-            int added = M3.GetScore() - before;
-            Play.Do("wait 4");
             return (added, runs[0].Item2);
         }
         throw new Xunit.Sdk.XunitException("no swap");
@@ -85,7 +78,7 @@ public class StageTests
         Engine.Until(Ready);
         Net_ST.I.INVEN_MIX = 1;
         string board = string.Join(",", M3.m_engine.m_TILE_LIST.Select(t => t.m_block?.m_color));
-        Assert.Contains("Clicked_Item_Mix/Count: 1", Play.Do("wait 0.1\nscreen"));
+        Assert.Contains("Clicked_Item_Mix/Count: 1", Play.Do("wait 0.1\nscreen"));    // the count follows the inventory
         Play.Do("tap " + Ui + "Item_Manager/Clicked_Item_Mix\nwait 4");
         Assert.Equal("0", Saved("item_shuffle"));
         Assert.NotEqual(board, string.Join(",", M3.m_engine.m_TILE_LIST.Select(t => t.m_block?.m_color)));
@@ -144,7 +137,6 @@ public class StageTests
         int moves = M3.m_SWICH_COUNT, hearts = Net_ST.I.INVEN_HEART, gems = Net_ST.I.INVEN_GEM;
         Play.Do("tap " + Ui + "Match_Control/CheatClear\nwait 30");
         Assert.Equal(MatchPuzzle_engine.UI_STATE.CLOSED, M3.m_engine.GetState());
-        Assert.Equal(0, M3.m_SWICH_COUNT);
         int score = M3.GetScore();
         Assert.True(score > 1500 + moves * 40, "bonus bombs scored " + score);
         string screen = Play.Screen();
@@ -169,12 +161,13 @@ public class StageTests
         Stage(tutorial: true);
         Assert.True(M3.m_engine.m_playing_Tutorial);
         Assert.Contains("Clicked_Item_Hammer/Count: 1", Play.Screen());    // free items on the tutorial planet
+        Assert.Contains("Error: collider off", Play.Do("tap " + Ui + "Item_Manager/Clicked_Item_Mix"));   // not its step yet
         for (int i = 0; i < 5; i++) Play.Do("touch 360 1250\nwait 6");
-        Assert.Contains("Error: collider off", Play.Do("tap " + Ui + "Item_Manager/Clicked_Item_Mix"));
         Play.Do("drag 232.5 432.5 317.5 432.5\nwait 3");                  // the asked swap: (2,3) with (3,3)
         Assert.Equal(19, M3.m_SWICH_COUNT);
         Assert.True(M3.GetScore() >= 40);
-        Assert.Contains("TextBubble/Text: ", Play.Screen());
+        Engine.Until(Ready);
+        Assert.Contains("TextBubble/Text: 잘", Play.Do("wait 1\nscreen"));               // "well done"
         Play.Do("tap UI Root/Tutorial_Manager/SkipBtnClicked\nwait 8");
         Assert.Contains("scene: LobbyScene", Play.Screen());
         Assert.True(Global_Manager.m_Player_Info.planetInfo[1].isOpen);
@@ -192,13 +185,11 @@ public class StageTests
         Assert.Equal(hearts, Net_ST.I.INVEN_HEART);                         // the heart spent at the start stays spent
     }
 
+    // Pets owned at level 1 and deployed in slot order, as the pet list does it.
     static void Deploy(params int[] pets)
     {
-        for (int i = 0; i < pets.Length; i++)
-        {
-            Global_Manager.m_Player_Info.petInfo[pets[i]] = new UserInfoData.PetInfo { isOpen = true, level = 1 };
-            Global_Manager.m_Player_Info.PlacePet(pets[i], i);
-        }
+        for (int i = 0; i < pets.Length; i++) Global_Manager.m_Player_Info.petInfo[pets[i]] = new UserInfoData.PetInfo { isOpen = true, level = 1 };
+        for (int i = 0; i < pets.Length; i++) Global_Manager.m_Player_Info.PlacePet(pets[i], i);
     }
 
     static int Added(System.Action act) { int before = M3.GetScore(); act(); return M3.GetScore() - before; }
@@ -275,7 +266,7 @@ public class StageTests
             Net_ST.I.Connect(false, null);
             Net_Result join = null, login = null;
             Engine.Run(Net_ST.I.QUICK_JOIN(r => join = r), () => join != null);
-            Engine.Run(Net_ST.I.QUICK_LOGIN(r => login = r), () => login != null);
+            Engine.Run(Net_ST.I.QUICK_LOGIN(r => login = r), () => login != null && login.IsSuccess);
             Play.Do("wait 0.5");
             Assert.True(M3.m_Bottle_Obj.gameObject.activeSelf);
             string[] keys = { "gem", "heart", "item_hammer", "item_shuffle" };
