@@ -22,10 +22,7 @@ public class BoardTests
     // The lobby of a new install (the game's statics forgotten as the fresh save folder is).
     static void NewInstall()
     {
-        Global_Manager.m_Player_Info = new UserInfoData();
-        Global_Manager.m_Guide_Info.GuideInfo = null;
-        Global_Manager.m_IsSceneChange = false;
-        Global_Manager.m_Select_Stage = null;
+        Engine.NewProcess();
         Play.Start("LobbyScene");
     }
 

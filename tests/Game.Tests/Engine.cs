@@ -72,7 +72,7 @@ static class Engine
         STD.I.m_myNick = string.Empty;
         foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
         Net_ST.I.SetDisConnect();
-        Net_ST.I.ACCOUNT_Init();
+        foreach (string login in new[] { "m_LoginId", "m_Q_LoginMsg" }) typeof(Net_ST).GetProperty(login).SetValue(Net_ST.I, string.Empty);
     }
 
     public static void Run(IEnumerator routine, Func<bool> done, float seconds = 10f)

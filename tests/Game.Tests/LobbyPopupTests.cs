@@ -9,30 +9,17 @@ using Xunit;
 
 // Lobby, part 2: pets, gacha, shop, bottle, TV and exit popup, options, social, coupon and the other buttons,
 // played through the example's lobby; then the rules they rest on.
-public class LobbyPopupTests : IDisposable
+public class LobbyPopupTests
 {
     static SceneMain Main => Singleton<SceneMain>.I;
     static UserInfoData Info => Global_Manager.m_Player_Info;
 
-    // Each test plays a new install: the game's statics as a new process has them, before and after.
-    public LobbyPopupTests() => Dispose();
+    public LobbyPopupTests() => Engine.NewProcess();
 
-    public void Dispose()
-    {
-        Global_Manager.m_Player_Info = new UserInfoData();
-        Global_Manager.m_Result_Data = null; Global_Manager.m_Select_Stage = null; Global_Manager.m_IsSceneChange = false;
-        typeof(SceneMain).GetField("m_Selected_Planet_Index", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
-        foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
-        Net_ST.I.SetDisConnect(); Net_ST.I.ACCOUNT_Init();
-        STD.I.m_myNick = string.Empty;
-    }
-
-    // Starts the lobby and closes what opens on the way (intro, banner, more games, attendance) with the back key.
+    // The lobby, ready with nothing open.
     static void Lobby()
     {
-        Play.Start("LobbyScene");
-        for (int i = 0; i < 15 && !(Main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && Main.m_PopupParent.childCount == 0); i++)
-            Play.Do("key Escape\nwait 1");
+        Play.Lobby();
         Assert.Equal(0, Main.m_PopupParent.childCount);
     }
 

@@ -15,30 +15,12 @@ public class LobbyTests
     static UserInfoData Info => Global_Manager.m_Player_Info;
     static string T(string korean) => STM.I.Trans(korean);
 
-    // The statics a new process starts with.
-    static void NewProcess()
-    {
-        Global_Manager.m_Player_Info = new UserInfoData();
-        (Global_Manager.m_Result_Data, Global_Manager.m_Select_Stage) = (null, null);
-        Global_Manager.m_IsSceneChange = Global_Manager.m_IsScrollPlanetView = Tutorial_Manager.isReward = false;
-        STD.I.m_isView_MainNotice = STD.I.m_isView_MainOthergame = STD.I.m_isView_MainAttendance = VIEW_STATE.NONE;
-        typeof(SceneMain).GetField("m_Selected_Planet_Index", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
-        typeof(Global_Manager).GetField("m_guide_info", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
-    // A new install's lobby, with what opens on the way (intro, weekly attendance) closed by the back key.
-    static void Lobby(bool ready = true)
-    {
-        NewProcess();
-        Play.Start("LobbyScene");
-        for (int i = 0; ready && i < 15 && !(Main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && Main.m_PopupParent.childCount == 0); i++)
-            Play.Do("key Escape\nwait 1");
-    }
+    public LobbyTests() => Engine.NewProcess();
 
     // The program started anew on the same save.
     static void Restart()
     {
-        NewProcess(); Player.Reset(); Program.Register();
+        Engine.NewProcess(); Player.Reset(); Program.Register();
         Player.LoadScene("LobbyScene");
         Play.Do("wait 1");
     }
@@ -57,7 +39,7 @@ public class LobbyTests
     [Fact]
     public void OfflineStartUpLoadsThePlayerOnceAndWaitsForTheIntro()
     {
-        Lobby(ready: false);
+        Play.Lobby(ready: false);
         // Offline the chain falls back to loading the player here; the intro plays and nothing opens over it.
         string s = Play.Do("wait 2\nscreen");
         Assert.Contains("popup: UI Root/PopupParent/PopupSynopsis(Clone)", s);
@@ -78,7 +60,7 @@ public class LobbyTests
     {
         using (Engine.Server())
         {
-            Lobby(ready: false);
+            Play.Lobby(ready: false);
             STD.I.m_skeleton_json = "{\"view_bigbanner\":true,\"view_moregame\":true,\"view_attendance\":false}";
             try
             {
@@ -100,7 +82,7 @@ public class LobbyTests
     [Fact]
     public void PlanetsScrollByDragAndArrowsWithTheirNamePetSlotsAndDots()
     {
-        Lobby();
+        Play.Lobby();
         Info.petInfo[3] = new UserInfoData.PetInfo { isOpen = true, level = 1 };
         Info.PlacePet(3, 0);
         string s = Play.Do("drag 600 640 100 640 Group_Planets/0/baseClipPanel/planetBaseSprite\nwait 2\nscreen");
@@ -123,7 +105,7 @@ public class LobbyTests
     [Fact]
     public void StartSpendsAHeartAndChangesToAStageOfTheTreeLevelThroughTheLoadingOverlay()
     {
-        Lobby();
+        Play.Lobby();
         Play.Do("tap OnGameStartButtonClicked\nwait 2.2");
         Assert.Equal("4", Saved("heart"));
         Assert.False(Match3_Manager.isHeartFreeStart);
@@ -137,7 +119,7 @@ public class LobbyTests
     [InlineData(false), InlineData(true)]
     public void WithNoHeartsTheAdOfferOrFreeHeartTimeStartsTheStageWithoutAHeart(bool freeTime)
     {
-        Lobby();
+        Play.Lobby();
         Net_ST.I.INVEN_HEART = 0;
         if (freeTime) Info.heartFreeInfo = new UserInfoData.HeartFreeInfo { startTime = DateTime.Now, freeTime = 1 };
         string s = Play.Do("wait 0.1\ntap OnGameStartButtonClicked\nwait 1\nscreen");
@@ -153,7 +135,7 @@ public class LobbyTests
     public void AfterAStageThePlanetGrowsGrantsItsPetAndScrollsToTheNextPlanet()
     {
         // As the game's result leaves it: planet 0's first tree full (1000 exp, all of it from this stage), planet 1 open.
-        NewProcess();
+        Engine.NewProcess();
         Global_Manager.m_Select_Stage = Global_Manager.m_STAGE_Dictionary["000101"];
         Info.planetInfo[0].planetFullExp = 1000;
         Info.planetInfo[1] = new UserInfoData.PlanetInfo { isOpen = true };
@@ -175,7 +157,7 @@ public class LobbyTests
     {
         using (Engine.Server())
         {
-            Lobby();
+            Play.Lobby();
             Net_ST.I.INVEN_HEART = 3;
             string s = Play.Do("wait 60\nscreen");
             Assert.Contains("HeartCount: 3", s);
@@ -197,7 +179,7 @@ public class LobbyTests
     [Fact]
     public void WhatTheLobbyChangedIsThereAfterARestart()
     {
-        Lobby();
+        Play.Lobby();
         Play.Do("tap OnGameStartButtonClicked\nwait 5");
         // The game's result as it leaves it (planet 0 grown by 1000 and saved), then back to the lobby, which grants the pet.
         Info.planetInfo[0].planetFullExp = 1000;
@@ -229,7 +211,7 @@ public class LobbyTests
     [InlineData(900, false), InlineData(1000, true)]    // the tree not full yet; full, but the pet had already
     public void GrowthGrantsNoPetBeforeTheFullTreeNorASecondTime(int exp, bool owned)
     {
-        NewProcess();
+        Engine.NewProcess();
         Global_Manager.m_Select_Stage = Global_Manager.m_STAGE_Dictionary["000101"];
         Info.planetInfo[0].planetFullExp = exp;
         if (owned) Info.petInfo[4] = new UserInfoData.PetInfo { isOpen = true, level = 3 };

@@ -6,17 +6,16 @@ using Xunit;
 using State = MatchPuzzle_block.BLOCK_STATE;
 
 // The map tool (paint, save, load, browse; its file read by the game) and the debug control panel with the cheats.
-// The tool saves under Application.dataPath/MapData and the game reads Resources/MapData: the files made here go.
+// The tool saves under Application.dataPath/MapData and the game reads Resources/MapData (the tests' own copy of
+// Assets): the files made here go after each test.
 public class MapToolTests : IDisposable
 {
     static readonly string Saved = Path.Combine(Application.dataPath, "MapData"), Game = Path.Combine(Application.dataPath, "Resources", "MapData");
-    readonly bool hadSaved = Directory.Exists(Saved);
+    public MapToolTests() => Engine.NewProcess();
 
     public void Dispose()
     {
         foreach (string f in new[] { Saved + "/1_1_9.txt", Saved + "/0_1_9.txt", Game + "/1_1_9.txt" }) File.Delete(f);
-        Global_Manager.m_Select_Stage = null;
-        if (!hadSaved && Directory.Exists(Saved) && Directory.GetFiles(Saved).Length == 0) Directory.Delete(Saved);
     }
 
     static MapTool_Manager Tool()

@@ -26,4 +26,14 @@ static class Play
     }
 
     public static string Screen() => Do("screen");
+
+    /// <summary>The lobby, with what opens on the way (intro, banner, more games, attendance) closed by the back key
+    /// until it is ready with nothing open.</summary>
+    public static void Lobby(bool ready = true)
+    {
+        Start("LobbyScene");
+        SceneMain main = Singleton<SceneMain>.I;
+        for (int i = 0; ready && i < 15 && !(main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && main.m_PopupParent.childCount == 0); i++)
+            Do("key Escape\nwait 1");
+    }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -14,19 +13,7 @@ public class StmTests
     static SceneMain Main => Singleton<SceneMain>.I;
     const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic;
 
-    // A new install's lobby as a new process starts it (no speakers of an earlier run), ready with nothing open.
-    static void Lobby(bool ready = true)
-    {
-        Global_Manager.m_Player_Info = new UserInfoData();
-        (Global_Manager.m_Result_Data, Global_Manager.m_Select_Stage) = (null, null);
-        Global_Manager.m_IsSceneChange = Global_Manager.m_IsScrollPlanetView = Tutorial_Manager.isReward = false;
-        typeof(SceneMain).GetField("m_Selected_Planet_Index", Statics).SetValue(null, -1);
-        STD.I.m_isView_MainNotice = STD.I.m_isView_MainOthergame = STD.I.m_isView_MainAttendance = VIEW_STATE.NONE;
-        ((IList)typeof(SoundManager).GetField("speakerList", Statics).GetValue(null)).Clear();
-        Play.Start("LobbyScene");
-        for (int i = 0; ready && i < 15 && !(Main.m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH && Main.m_PopupParent.childCount == 0); i++)
-            Play.Do("key Escape\nwait 1");
-    }
+    public StmTests() => Engine.NewProcess();
 
     // Net_ST's language as if the system language were another; the column is looked up again.
     static void InLanguage(string lang, Action play)
@@ -42,22 +29,20 @@ public class StmTests
     static AudioSource Source(string soundId) =>
         SoundManager.GetPlayingSpeaker(soundId).Select(s => s.GetComponent<AudioSource>()).SingleOrDefault();
 
-    static ScriptPopupOk OkPopup(Transform parent) => parent.GetComponentsInChildren<ScriptPopupOk>().Last();
-
     // ------------------------------------------------------------------------------------------------ the jobs
 
     [Theory]
     [InlineData("en", "Starting Planet"), InlineData("ko", "시작의 행성"), InlineData("ar", "بكوك ةيادبلا")]
     public void ThePlanetNameIsShownInTheSystemLanguage(string lang, string shown) => InLanguage(lang, () =>
     {
-        Lobby(ready: false);
+        Play.Lobby(ready: false);
         Assert.Contains("UI Root/Bottom/PlanetName: " + shown + "\n", Play.Do("wait 3\nscreen").Replace("\r", ""));
     });
 
     [Fact]
     public void LobbyMusicPlaysAndTheStartButtonFadesItUnderTheLoadingSoundIntoThePuzzleMusic()
     {
-        Lobby();
+        Play.Lobby();
         AudioSource lobby = Source("bgm_lobby");
         Assert.True(lobby.isPlaying);
         Assert.Equal(("bgm_lobby", 1f), (lobby.clip.name, lobby.volume));
@@ -73,7 +58,7 @@ public class StmTests
     [Fact]
     public void PopupsStackOnTheirParentAnswerTheSenderAndTheBackKeyClosesTheTopOneOnly()
     {
-        Lobby();
+        Play.Lobby();
         Play.Do("tap Top/Show_Option\nwait 1\ntap Top/Show_SandMail\nwait 1");
         var option = GameObject.Find("PopupParent/PopupOption(Clone)");
         var text = GameObject.Find("PopupParent/PopupText(Clone)");
@@ -92,7 +77,7 @@ public class StmTests
     [Fact]
     public void AServerThatLostTheAccountMidSessionGetsTheLoginFirstErrorPopup()
     {
-        using (Engine.Server()) Lobby();
+        using (Engine.Server()) Play.Lobby();
         using (Engine.Server())
         {
             // The client reconnects and sends its login again, which the new server does not know.
@@ -115,7 +100,6 @@ public class StmTests
     [InlineData("ko", "게임종료", "게임종료")]
     [InlineData("ZH_TW", "게임종료", "게임종료")]                        // the language's own column (a copy of Korean)
     [InlineData("en", "평화롭고 아름다운 행성들의 나라\n'플래닛 코스모스'", "A land of peaceful, beautiful planets\r\n'Planet Cosmos'")]
-    [InlineData("ar", "시작의 행성", "بكوك ةيادبلا")]                  // each Arabic run reversed in place
     [InlineData("ar", "없는 글 ابج", "없는 글 ابج")]                    // no row: unchanged, not reversed
     public void TransReadsTheLanguageColumnOfTheSourceTextsRow(string lang, string source, string shown) =>
         InLanguage(lang, () => Assert.Equal(shown, STM.I.Trans(source)));
@@ -129,7 +113,7 @@ public class StmTests
     [InlineData(true), InlineData(false)]
     public void MusicAndEffectsPlayOnlyWhileTheirOptionIsOn(bool on)
     {
-        Lobby();
+        Play.Lobby();
         SoundManager.StopAllSound();
         STD.I.OPTION_BGM = STD.I.OPTION_FX = on;
         Play.Do("wait 0.1");
@@ -138,13 +122,12 @@ public class StmTests
         Assert.Equal(on, SoundManager.IsPlayingSound("Effect_Swipe") && SoundManager.IsPlayingSound("bgm_intro"));
         Assert.Equal(on, SoundManager.IsPlayingSound("bgm_lobby"));             // the lobby restarts its music only if on
         if (on) Assert.Equal("Effect_Swipe", fx.GetComponent<AudioSource>().clip.name);
-        STD.I.OPTION_BGM = STD.I.OPTION_FX = true;
     }
 
     [Fact]
     public void BackGivesAYesNoItsCancelAndAnOkItsOkAndEachButtonReportsItsReturn()
     {
-        Lobby();
+        Play.Lobby();
         Transform parent = Main.m_PopupParent;
         string Answer(string commands) => string.Join(" ", Play.Do(commands).Split('\n').Where(l => l.StartsWith("CallBack")));
         STM.I.PopupYesNo(Main, parent, "t", "x", "CallBack", "예", "CallBack", "아니오");
@@ -168,11 +151,11 @@ public class StmTests
     [InlineData(MSG_TYPE.SERVER_NOTFOUND, "", null, false)]
     public void ServerErrorsShowTheirPopupAndTheSessionEndingOnesGoBackToTheStart(MSG_TYPE type, string tokens, string text, bool toCi)
     {
-        Lobby();
+        Play.Lobby();
         STM.I.Default_Event(Main, Main.m_PopupParent, type, new MSG_paser(tokens));
         Assert.Equal(text == null ? 0 : 1, Main.m_PopupParent.childCount);
         if (text == null) return;
-        ScriptPopupOk popup = OkPopup(Main.m_PopupParent);
+        ScriptPopupOk popup = Main.m_PopupParent.GetComponentsInChildren<ScriptPopupOk>()[0];
         Assert.Equal(("오류", text), (popup.m_titleLabel.GetComponent<UILabel>().text, popup.m_textLabel.GetComponent<UILabel>().text));
         Play.Do("wait 1\ntap PopupOk(Clone)/m_BtnOk\nwait 1");
         Assert.Equal(toCi ? "CiScene" : "LobbyScene", SceneManager.GetActiveScene().name);
