@@ -10,11 +10,13 @@ public class StageTests
     static Match3_Manager M3 => Match3_Manager.I;
     static bool Ready() => M3.m_engine.GetState() == MatchPuzzle_engine.UI_STATE.PLAYING_READY;
 
+    public StageTests() { Engine.NewProcess(); }
+
     // The lobby's start button: the tutorial stage of planet 0, or (skipping it) a stage of planet 1 past its guide.
     static void Stage(bool tutorial = false, System.Action beforeStart = null)
     {
-        Play.Start("LobbyScene");
-        Play.Do("wait 1\nkey Escape\nwait 2\ntap UI Root/PopupParent/PopupOk(Clone)/m_BtnOk\nwait 1\ntap UI Root/Bottom/OnGameStartButtonClicked\nwait 8");
+        Play.Lobby();
+        Play.Do("tap UI Root/Bottom/OnGameStartButtonClicked\nwait 8");
         if (tutorial) return;
         Play.Do("tap UI Root/Tutorial_Manager/SkipBtnClicked\nwait 8\ntap UI Root/PopupParent/PopupOk_Reward(Clone)/m_BtnOk\nwait 2");
         beforeStart?.Invoke();
