@@ -108,8 +108,7 @@ public class LobbyPopupTests
         Lobby();
         Transform bottle = GameObject.Find("Object_Bottle(Clone)").transform;
         float x = bottle.localPosition.x;
-        Play.Do("wait 1");
-        Assert.NotEqual(x, bottle.localPosition.x);   // it drifts across
+        Engine.Until(() => bottle.localPosition.x != x);   // it drifts across (after its pause between passes)
         // Declining the letter gives nothing.
         Play.Do("tap Object_Bottle(Clone)/bottleObj\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnCancel\nwait 1");
         Assert.Equal(0, Main.m_PopupParent.childCount);
