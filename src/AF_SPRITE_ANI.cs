@@ -14,12 +14,10 @@ public class AF_SPRITE_ANI : MonoBehaviour
     public bool m_isAutoUpdate = true;
     public bool m_isPause;
 
-    private int m_aniId;
     private float m_time;
 
     public void SetAnimation(int _aniId)
     {
-        m_aniId = _aniId;
         m_time = 0f;
         m_isPause = false;
     }

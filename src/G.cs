@@ -19,7 +19,6 @@ public static class G
     {
         if (_isInitialized) return;
         _isInitialized = true;
-        Platform.Init();
         Store.Init();
         Ads.Init();
     }
@@ -117,7 +116,7 @@ public static class G
                 Debug.Log("RewardAd: " + place);
                 Advertisement.Show(RewardPlacementId, new ShowOptions { resultCallback = r => _result = r });
                 while (_result == null) yield return null;
-                if (resultAction != null) resultAction(new RewardAdResult(_result == ShowResult.Finished));
+                resultAction(new RewardAdResult(_result == ShowResult.Finished));
             }
         }
 
@@ -140,12 +139,6 @@ public static class G
             { ServiceType.Google, new PlatformAuth(ServiceType.Google) },
             { ServiceType.GameCenter, new PlatformAuth(ServiceType.GameCenter) },
         };
-
-        internal static void Init()
-        {
-            foreach (PlatformAuth _service in _services.Values)
-                if (_service.IsAvailable()) _service.Init();
-        }
 
         public static ServiceType GameType
         {
@@ -184,7 +177,7 @@ public static class G
             Manager.Restore(resultAction, param =>
             {
                 if (param.IsSuccess) Ads.OnPurchased(param.InAppProductKey);
-                if (restoreAction != null) restoreAction(param);
+                restoreAction(param);
             });
         }
 

@@ -15,8 +15,6 @@ public class MolPayStore
             IsSuccess = isSuccess;
             VirtualCurrencyAmount = virtualCurrencyAmount;
         }
-
-        public override string ToString() { return string.Format("MolPay {0}: {1}", IsSuccess ? "paid" : "failed", VirtualCurrencyAmount); }
     }
 
     public void BuyMolPinPay(int amount, string currency, Action<Result> resultAction)

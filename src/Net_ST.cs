@@ -240,8 +240,7 @@ public class Net_ST
 
     private static MonoBehaviour_Event Alive(MonoBehaviour_Event _form)
     {
-        var _obj = _form as UnityEngine.Object;
-        return _form != null && (_obj is null || _obj != null) ? _form : null;
+        return _form as UnityEngine.Object != null ? _form : null;
     }
 
     /// <summary>Waits for the reply to the sender's oldest unread request and copies it into _result.</summary>

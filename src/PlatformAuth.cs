@@ -48,11 +48,7 @@ public class PlatformAuth : IAuthBase, IPlatformService
 
     public void LogoutAuth() { SignIn.SignOut(Service); }
 
-    public void ShowAchievementsUi(Action closedAction)
-    {
-        SignIn.ShowAchievements(Service);
-        if (closedAction != null) closedAction();
-    }
+    public void ShowAchievementsUi(Action closedAction) { SignIn.ShowAchievements(Service); }
 
     public void ShowLeaderboardUi(string leaderboardId) { SignIn.ShowLeaderboard(Service, leaderboardId); }
 }

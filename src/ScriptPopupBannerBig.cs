@@ -21,11 +21,10 @@ public class ScriptPopupBannerBig : MonoBehaviour
 
     public void Init_Callback(MonoBehaviour _sender, string _Ok_method, string _Ok_return)
     {
-        if (_sender != null && _Ok_method != null)
-        {
-            m_Callback_return = _Ok_return;
-            m_Callback_Btn = new EventDelegate(_sender, _Ok_method);
-        }
+        m_Callback_return = _Ok_return;
+        m_Callback_Btn = new EventDelegate(_sender, _Ok_method);
+        m_Callback_Btn.parameters[0].obj = this;
+        m_Callback_Btn.parameters[0].field = "m_Callback_return";
     }
 
     void Start()
@@ -52,13 +51,7 @@ public class ScriptPopupBannerBig : MonoBehaviour
 
         m_UI_SATATE = UI_STATE.CLOSE_ANI;
         GetComponent<UIPlayTween>().Play(true);
-
-        if (m_Callback_Btn != null)
-        {
-            m_Callback_Btn.parameters[0].obj = this;
-            m_Callback_Btn.parameters[0].field = "m_Callback_return";
-            EventDelegate.Add(GetComponent<UIPlayTween>().onFinished, m_Callback_Btn);
-        }
+        EventDelegate.Add(GetComponent<UIPlayTween>().onFinished, m_Callback_Btn);
     }
 
     public void Closed()

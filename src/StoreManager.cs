@@ -21,22 +21,21 @@ public class StoreManager : IStoreManager
     {
         if (!IsPurchaseEnabled())
         {
-            if (resultAction != null) resultAction(new PaymentResult(false));
+            resultAction(new PaymentResult(false));
             return;
         }
-        Billing.Purchase(productKey, paid => { if (resultAction != null) resultAction(new PaymentResult(paid)); });
+        Billing.Purchase(productKey, paid => resultAction(new PaymentResult(paid)));
     }
 
     public void Restore(Action<StoreRestoreResult> resultAction = null, Action<RestoreProductParam> restoreAction = null)
     {
-        if (restoreAction != null)
-            foreach (string _key in Billing.Owned()) restoreAction(new RestoreProductParam(_key, true));
-        if (resultAction != null) resultAction(new StoreRestoreResult(IsInitialized()));
+        foreach (string _key in Billing.Owned()) restoreAction(new RestoreProductParam(_key, true));
+        resultAction(new StoreRestoreResult(IsInitialized()));
     }
 
     public IEnumerator ProcessCheckPurchased(string productKey, Action<bool> completeAction = null)
     {
-        if (completeAction != null) completeAction(Array.IndexOf(Billing.Owned(), productKey) >= 0);
+        completeAction(Array.IndexOf(Billing.Owned(), productKey) >= 0);
         yield break;
     }
 

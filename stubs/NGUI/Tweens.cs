@@ -6,7 +6,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, PingPong }
 
     public Style style = Style.Once;
     public float delay, duration = 1f;
@@ -53,8 +53,7 @@ public abstract class UITweener : MonoBehaviour
         if (Time.unscaledTime < mStartTime) return;
 
         mFactor += (int)mDirection * (duration > 0f ? Time.unscaledDeltaTime / duration : 1f);
-        if (style == Style.Loop && mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-        else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
+        if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
         {
             mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
             mDirection = (Direction)(-(int)mDirection);

@@ -7,11 +7,9 @@ public static class WPresage
     public interface IADHandler
     {
         void OnAdAvailable();
-        void OnAdNotAvailable();
         void OnAdLoaded();
         void OnAdDisplayed();
         void OnAdClosed();
-        void OnAdError(int code);
     }
 
     private static bool _loaded;

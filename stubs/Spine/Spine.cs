@@ -6,18 +6,13 @@ using UnityEngine;
 
 namespace Spine
 {
-    public class Animation
-    {
-        public string Name;
-        public Animation(string name) { Name = name; }
-    }
+    public class Animation { }
 
     public class SkeletonData
     {
         public float height;
-        public readonly List<Animation> Animations = new List<Animation>();   // none without art
 
-        public Animation FindAnimation(string name) => Animations.Find(a => a.Name == name);
+        public Animation FindAnimation(string name) => null;   // none without art
     }
 
     public class Skeleton

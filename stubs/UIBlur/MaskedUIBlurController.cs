@@ -1,12 +1,9 @@
-// Stand-in for the UI blur asset's MaskedUIBlurController: keeps the blur value; nothing is blurred.
+// Stand-in for the UI blur asset's MaskedUIBlurController: nothing is blurred.
 using UnityEngine;
 
 public class MaskedUIBlurController : MonoBehaviour
 {
-    public int BlurValue { get; private set; }
-
     public void SetBlurValue(int value)
     {
-        BlurValue = value;
     }
 }

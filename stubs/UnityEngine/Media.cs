@@ -141,7 +141,7 @@ namespace UnityEngine
         public Sprite sprite { get => m_sprite; set => m_sprite = value; }
     }
 
-    public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+    public enum FullScreenMovieControlMode { Hidden = 3 }
 
     public static class Handheld
     {

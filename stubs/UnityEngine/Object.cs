@@ -127,7 +127,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
         // Calls the named method on every MonoBehaviour of this GameObject (private ones too).
         public void SendMessage(string methodName) => Engine.SendMessage(m_go, methodName, null, false);
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(m_go, methodName, value, true);
     }
 
     public class Behaviour : Component
@@ -153,7 +152,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     public class YieldInstruction { }

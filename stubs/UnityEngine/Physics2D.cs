@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider { }
 
-    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
+    public enum CollisionDetectionMode2D { Continuous = 1 }
 
     public class Rigidbody2D : Component
     {

@@ -15,7 +15,7 @@ namespace UnityEngine
         public static float timeScale { get => s_scale; set => s_scale = value; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27, Space = 32 }
 
     public static class Input
     {
@@ -47,10 +47,9 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
+        // Half the view height in world units (orthographic); 1 like NGUI's UI camera.
         [SerializeField] float m_orthographicSize = 1f;
         const float NearClip = 0.3f;
-        // Half the view height in world units (orthographic); 1 like NGUI's UI camera.
-        public float orthographicSize { get => m_orthographicSize; set => m_orthographicSize = value; }
 
         // The first active camera named "MainCamera" or "Main Camera", else the first active camera.
         public static Camera main

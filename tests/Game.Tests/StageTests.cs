@@ -72,7 +72,11 @@ public class StageTests
         Assert.Equal(3, Net_ST.I.INVEN_HAMMER);
         Assert.Equal(10, Net_ST.I.INVEN_GEM);
         int moves = M3.m_SWICH_COUNT;
-        Play.Do("tap " + Ui + "Item_Manager/Clicked_Item_Hammer\nwait 1\ntouch 317.5 432.5\nwait 3");
+        // A tile whose 3x3 holds plain blocks only (the stage may have random stones).
+        var (hx, hy) = Enumerable.Range(1, 6).SelectMany(x => Enumerable.Range(1, 6).Select(y => (x, y))).First(c =>
+            M3.m_engine.m_TILE_LIST.Count(t => System.Math.Abs(t.x - c.x) <= 1 && System.Math.Abs(t.y - c.y) <= 1
+                && t.m_block != null && t.m_block.m_type == MatchPuzzle_block.BLOCK_TYPE.BLOCK) == 9);
+        Play.Do($"tap {Ui}Item_Manager/Clicked_Item_Hammer\nwait 1\ntouch {62.5 + 85 * hx} {687.5 - 85 * hy}\nwait 3");
         Assert.Equal("2", Saved("item_hammer"));                  // one hammer for one tap
         Assert.True(M3.GetScore() >= 9 * 40);                      // the 3x3 around the tile
         Assert.Equal(moves, M3.m_SWICH_COUNT);
