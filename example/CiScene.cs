@@ -9,7 +9,7 @@ static class CiScene
     static void Make()
     {
         Transform root = Build.UiRoot();
-        Build.Obj("GUI_Mgr", null, typeof(NetSocket));
+        if (GameObject.Find("GUI_Mgr") == null) Build.Obj("GUI_Mgr", null, typeof(NetSocket));
         var ci = Build.Add<SceneCi>("SceneCi", root);
         ci.m_PopupParent = Build.Obj("PopupParent", root, typeof(UIPanel));
         ci.m_PopupPolicy = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupPolicy");

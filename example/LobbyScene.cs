@@ -21,7 +21,7 @@ static class LobbyScene
     static void Make()
     {
         Transform root = Build.UiRoot();
-        Build.Obj("GUI_Mgr", null, typeof(NetSocket));
+        if (GameObject.Find("GUI_Mgr") == null) Build.Obj("GUI_Mgr", null, typeof(NetSocket));
         Build.Obj("CheckHeartFree", null, typeof(CheckHeartFree));
         Build.Obj("frame_count", null, typeof(frame_count));
         var main = Build.Add<SceneMain>("SceneMain", root);
@@ -46,7 +46,7 @@ static class LobbyScene
         main.m_Heart_Time = Build.Label("HeartTime", main.m_Heart_Icon);
         main.m_Star_Count = Build.Label("StarCount", Build.Button("Show_Shop", top, main, "Show_Shop").transform);
         main.m_InfiniteModeBtnObj = Build.Button("OnRankingModeClicked", top, main, "OnRankingModeClicked");
-        foreach (string m in new[] { "Show_Option", "Show_Social", "Show_Ranking", "Show_Message", "Click_Media", "Show_Back", "Show_SandMail", "Show_FiveStar" })
+        foreach (string m in new[] { "Show_Option", "Show_Social", "Show_Ranking", "Show_Message", "Click_Media", "Show_Back", "Show_SandMail", "Show_FiveStar", "Show_LeaveAccount" })
             Build.Button(m, top, main, m);
         // The coupon popup, which no script opens: its button is wired in the inspector.
         Build.Obj("Coupon", top, typeof(UISprite), typeof(UIButton)).GetComponent<UIButton>().onClick

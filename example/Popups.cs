@@ -33,7 +33,9 @@ static class Popups
         Player.RegisterPrefab("Prefabs/Lobby/Object_Bottle", Bottle);
         Player.RegisterPrefab("Prefabs/Lobby/Object_TV", TV);
         Player.RegisterPrefab("Prefabs/Lobby/PetEmptyArrow", () => Build.Obj("PetEmptyArrow", null, typeof(UISprite), typeof(UIButton), typeof(TweenPosition)));
-        Player.RegisterPrefab("Inspector/PopupPanel", () => Build.Obj("PopupPanel", null, typeof(UIPanel)));
+        Player.RegisterPrefab("Inspector/PopupPanel", () => View<ScriptPopupPanel>("PopupPanel").gameObject);
+        Player.RegisterPrefab("Inspector/PopupLanguage", () => View<ScriptPopupLanguage>("PopupLanguage", l => l.m_item = Resources.Load<GameObject>("Inspector/LanguageItem")).gameObject);
+        Player.RegisterPrefab("Inspector/LanguageItem", () => Build.Obj("LanguageItem", null, typeof(UILabel), typeof(UIButton)));
         Player.RegisterPrefab("Inspector/PetListSlot", PetListSlot);
         Player.RegisterPrefab("Inspector/PetInfoDummy", PetInfoDummy);
     }
@@ -63,6 +65,15 @@ static class Popups
         close.from = 1f; close.to = 0f;
         go.GetComponent<UIEventTrigger>().onClick.Add(new EventDelegate(popup, "Close"));
         return go;
+    }
+
+    // A view the options popup opens over itself, with its close button.
+    static T View<T>(string name, Action<T> parts = null) where T : ScriptPopupPanel
+    {
+        T p = Popup<T>(name);
+        Build.Button("Close", p.transform, p, "Close");
+        parts?.Invoke(p);
+        return p;
     }
 
     static GameObject LabelObj(string name, Transform parent) => Build.Label(name, parent).gameObject;
@@ -184,7 +195,8 @@ static class Popups
             p.m_group_BGM = Switch(p, "Button_BGM");
             p.m_group_SFX = Switch(p, "Button_FX");
             p.m_group_NOTI = Switch(p, "Button_NOTI");
-            p.m_PopupLanguage = p.m_PopupFlag = p.m_PopupTutorial = Resources.Load<GameObject>("Inspector/PopupPanel");
+            p.m_PopupLanguage = Resources.Load<GameObject>("Inspector/PopupLanguage");
+            p.m_PopupFlag = p.m_PopupTutorial = Resources.Load<GameObject>("Inspector/PopupPanel");
             foreach (string m in new[] { "Button_Language", "Button_Flag", "Button_Support", "Button_Tutorial", "Button_Social", "ShowIntro" })
                 Build.Button(m, p.transform, p, m);
         });

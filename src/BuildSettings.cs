@@ -14,10 +14,10 @@ public class BuildSettings
     public const bool IsAdmobEnabled = true;
     public const bool IsAdmobBannerEnabled = true;
 
-    public const string UrlEncodedProductName = "PuzzlePlanet";
-    public const string PatchUrl_GOOGLE = "market://details?id=com.example.puzzleplanet";
+    public const string UrlEncodedProductName = "Match3Game";
+    public const string PatchUrl_GOOGLE = "market://details?id=com.example.match3game";
     public const string PatchUrl_APPLE = "https://itunes.apple.com/app/id0000000000";
-    public const string ShareLink = "https://play.google.com/store/apps/details?id=com.example.puzzleplanet";
+    public const string ShareLink = "https://play.google.com/store/apps/details?id=com.example.match3game";
 
     public const string LinkUrl_KO_TERMS_OF_USE = "https://www.example.com/ko/terms";
     public const string LinkUrl_EN_TERMS_OF_USE = "https://www.example.com/en/terms";

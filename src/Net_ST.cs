@@ -106,11 +106,8 @@ public class Net_ST
             if (m_net == null)
             {
                 var _go = GameObject.Find("GUI_Mgr");
-                if (_go == null)
-                {
-                    _go = new GameObject("GUI_Mgr");
-                    UnityEngine.Object.DontDestroyOnLoad(_go);
-                }
+                if (_go == null) _go = new GameObject("GUI_Mgr");
+                UnityEngine.Object.DontDestroyOnLoad(_go);
                 m_net = _go.GetComponent<NetSocket>();
                 if (m_net == null) m_net = _go.AddComponent<NetSocket>();
             }
@@ -331,6 +328,7 @@ public class Net_ST
     public void Call_SocialLogin(object _sender, string _type, string _id, string _token, string _apkType) { Send(_sender, MSG_TYPE.LOGIN_SOCIAL, _type, _id, _token, _apkType); }
     public void Call_SocialLink(object _sender, string _type, string _id, bool _isForce = false) { Send(_sender, MSG_TYPE.SOCIAL_LINK, _type, _id); }
     public void Call_Logout(object _sender) { Send(_sender, MSG_TYPE.LOGOUT); }
+    public void Call_KillMe(object _sender) { Send(_sender, MSG_TYPE.KILL_ME); }
     public void Call_PublicValue(object _sender, string _key) { Send(_sender, MSG_TYPE.PUBLIC_VALUE, _key); }
     public void Call_PrivateValGet(object _sender, string _key) { Send(_sender, MSG_TYPE.VALUE_GET, _key); }
     public void Call_PrivateValSet(object _sender, string _key, string _value) { Send(_sender, MSG_TYPE.VALUE_SET, _key, _value); }

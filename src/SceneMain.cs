@@ -594,6 +594,13 @@ public class SceneMain : Singleton<SceneMain> {
                 SceneManager.LoadScene("CiScene");
                 break;
 
+            case "ok_탈퇴한다":
+                Net_ST.I.Call_KillMe(this);
+                Net_ST.I.ACCOUNT_Init();
+                Net_ST.I.Call_Logout(this);
+                SceneManager.LoadScene("CiScene");
+                break;
+
             case "ok_건의한다":
                 var _gomoe = _type.Substring(_type.IndexOf('|') + 1);
                 Debug.Log("내용전달 : " + _gomoe);

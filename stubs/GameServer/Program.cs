@@ -129,6 +129,10 @@ class Server(JsonElement settings)
                 return Ok(f[0], me.Values.GetValueOrDefault("gem", "0"));
             case "COUPON":
                 return Ok(f[0], Coupon(me, Arg(1)));
+            case "KILL_ME":
+                accounts.Remove(me.Uid);        // its social link goes with it
+                me = null;
+                return Ok(f[0], "ok");
         }
         return Error("SERVER_MSG_TYPE_NOT_FOUND");
     }

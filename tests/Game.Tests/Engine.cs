@@ -70,6 +70,7 @@ static class Engine
         ((IList)typeof(SoundManager).GetField("speakerList", statics).GetValue(null)).Clear();
         STD.I.m_isView_MainNotice = STD.I.m_isView_MainOthergame = STD.I.m_isView_MainAttendance = VIEW_STATE.NONE;
         STD.I.m_myNick = string.Empty;
+        STM.I.Lang_X = -1;
         foreach (ShopItemInfoData item in Global_Manager.m_Shop_Item_Res) item.nextShowTime = 0;
         Net_ST.I.SetDisConnect();
         foreach (string login in new[] { "m_LoginId", "m_Q_LoginMsg" }) typeof(Net_ST).GetProperty(login).SetValue(Net_ST.I, string.Empty);

@@ -163,13 +163,41 @@ public class LobbyPopupTests
         Assert.False(Main.m_isReplayingIntro);
     });
 
+    // The language picked in the options is the one the next texts come out in; the flag view closes by its button.
+    [Fact]
+    public void LanguagePickedInTheOptionsTranslatesTheNextTexts()
+    {
+        Lobby();
+        Assert.Contains("priceText: Free", Play.Do("tap Top/Show_Shop\nwait 1\nscreen"));
+        Play.Do("key Escape\nwait 1\ntap Top/Show_Option\nwait 1\ntap Button_Language\nwait 1\ntap PopupLanguage(Clone)/m_grid/KO\nwait 1\n" +
+            "tap Button_Flag\nwait 1\ntap PopupPanel(Clone)/Close\nwait 1");
+        Assert.DoesNotMatch("PopupLanguage|PopupPanel", Play.Screen());
+        Assert.Contains("priceText: 무료", Play.Do("key Escape\nwait 1\ntap Top/Show_Shop\nwait 1\nscreen"));
+    }
+
+    // Leaving the account: "no" keeps it; "yes" removes it on the server and the boot starts a new guest with the same
+    // Google sign-in, which no longer finds the old account.
+    [Fact]
+    public void LeavingTheAccountStartsAgainAsANewGuest() => Online(() =>
+    {
+        Lobby();
+        string id = Net_ST.I.m_LoginId;
+        Net_ST.I.INVEN_GEM = 50;
+        Play.Do("tap Top/Show_LeaveAccount\nwait 1\ntap PopupOk(Clone)/m_BtnCancel\nwait 1");
+        Assert.Equal((id, "50"), (Net_ST.I.m_LoginId, Val("gem")));
+        Play.Do("tap Top/Show_LeaveAccount\nwait 1\ntap PopupOk(Clone)/m_BtnOk\nwait 10");
+        Assert.Contains("StarCount: 0", Play.Screen());
+        Assert.NotEqual(id, Net_ST.I.m_LoginId);
+        Assert.StartsWith("G", Net_ST.I.m_LoginId);
+    });
+
     [Fact]
     public void SocialShareMediaMailNicknameRankingCouponAndRating() => Online(() =>
     {
         Lobby();
         string s = Play.Do("tap Top/Show_Social\nwait 1\ntap Show_Achievement\ntap Show_Leaderboard\ntap PopupSocial(Clone)/Close\nwait 1\n" +
             "tap Top/Show_Message\ntap Top/Click_Media\ntap Top/Click_Media");
-        foreach (string heard in new[] { "achievements UI", "leaderboard UI LeaderboardId", "Share: " + T("퍼즐 플래닛"), "OpenURL: https://www.youtube.com/", "OpenURL: https://www.facebook.com/" })
+        foreach (string heard in new[] { "achievements UI", "leaderboard UI LeaderboardId", "Share: ", G.BuildSettings.ShareLink, "OpenURL: https://www.youtube.com/", "OpenURL: https://www.facebook.com/" })
             Assert.Contains(heard, s);
         Assert.Contains("문의메일 발송성공", Play.Do("tap Top/Show_SandMail\nwait 1\ntype PopupText(Clone)/m_textInput 하트가 부족해요\ntap Button_OK\nwait 2\nscreen"));
         // Ranking asks for a nickname first.

@@ -269,11 +269,8 @@ public class StageTests
         Assert.False(M3.m_Bottle_Obj.gameObject.activeSelf);
         using (Engine.Server())
         {
-            Net_ST.I.Connect(false, null);
-            Net_Result join = null, login = null;
-            Engine.Run(Net_ST.I.QUICK_JOIN(r => join = r), () => join != null);
-            Engine.Run(Net_ST.I.QUICK_LOGIN(r => login = r), () => login != null && login.IsSuccess);
-            Play.Do("wait 0.5");
+            // Online from the lobby: the connection made there lasts into GameScene.
+            Stage();
             Assert.True(M3.m_Bottle_Obj.gameObject.activeSelf);
             string[] keys = { "gem", "heart", "item_hammer", "item_shuffle" };
             int[] before = keys.Select(k => int.Parse("0" + Saved(k))).ToArray();
