@@ -57,6 +57,7 @@ static class LobbyScene
         var hearts = Build.Add<HeartCounter>("HeartCounter", top);
         hearts.heartCountText = main.m_Heart_Count;
         hearts.heartTimeText = main.m_Heart_Time;
+        hearts.hearFreeIcon = Build.Obj("하트무한아이콘", main.m_Heart_Icon, typeof(UISprite));
 
         Transform bottom = Build.Obj("Bottom", root).transform;
         main.m_Planet_Name = Build.Label("PlanetName", bottom);
@@ -88,6 +89,10 @@ static class LobbyScene
         Build.Set(p, "butterflyPrefab", Resources.Load<GameObject>("Inspector/Butterfly"));
         Build.Set(p, "plannetFog", Resources.Load<GameObject>("Inspector/PlanetFog"));
         p.m_Layer_Pet = Build.Obj("m_Layer_Pet", t);
+        // The growth share: a box with its label inside.
+        var box = Build.Obj("progressBox", t);
+        Build.Set(p, "progressBox", box);
+        Build.Set(p, "progressText", Build.Label("progressText", box.transform));
         // The signs the centred planet shows: coming soon, or locked until it is opened.
         p.m_Layer_ComingSoon = Build.Label("ComingSoon", t, "Coming soon").gameObject;
         p.m_Layer_LockObjects = Build.Label("Locked", t, "Locked").gameObject;

@@ -177,7 +177,7 @@ public static class G
             Manager.Restore(resultAction, param =>
             {
                 if (param.IsSuccess) Ads.OnPurchased(param.InAppProductKey);
-                restoreAction(param);
+                if (restoreAction != null) restoreAction(param);
             });
         }
 

@@ -120,12 +120,9 @@ public class Match3_Manager : Singleton<Match3_Manager> {
 	void Start () {
         // The stage counter is raised and saved when a round starts, before the stage is checked,
         // so a round that is left early still counts.
-        Dictionary<string, string> data = new Dictionary<string, string>() { { "death_stage", "0" } };
-        StartCoroutine(Net_ST.I.OFF_Load(data, () =>
-        {
-            data["death_stage"] = (int.Parse(data["death_stage"]) + 1).ToString();
-            StartCoroutine(Net_ST.I.OFF_Save(data));
-        }));
+        int stage = int.Parse(Net_ST.I.LOADTEXT("death_stage", "0")) + 1;
+        Dictionary<string, string> data = new Dictionary<string, string>() { { "death_stage", stage.ToString() } };
+        StartCoroutine(Net_ST.I.OFF_Save(data));
 
         // The ad counter goes up once per round start; Wait_ChangeScene compares it with the stage
         // count that triggers an interstitial.

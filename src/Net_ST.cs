@@ -359,6 +359,7 @@ public class Net_ST
     public string LOADTEXT(string _key, string _default = "")
     {
         string _value = PlayerPrefs.GetString(_key);
+        if (string.IsNullOrEmpty(_value)) Vals().TryGetValue(_key, out _value);
         return string.IsNullOrEmpty(_value) ? _default : _value;
     }
 

@@ -5,22 +5,13 @@ using System.Collections;
 /// Sign-in to one platform service (Facebook, Google Play Games or Game Center) through its SDK. G.Platform
 /// keeps one per ServiceType.
 /// </summary>
-public class PlatformAuth : IAuthBase, IPlatformService
+public class PlatformAuth : IAuthBase
 {
     private readonly ServiceType _serviceType;
 
     public PlatformAuth(ServiceType serviceType) { _serviceType = serviceType; }
 
     private string Service { get { return _serviceType.ToString(); } }
-
-    // The SDKs need no setup and are there on every platform.
-    public void Init() { }
-
-    public bool IsAvailable() { return true; }
-
-    public void OnApplicationPause(bool pauseStatus) { }
-
-    public ServiceType GetServiceType() { return _serviceType; }
 
     public bool IsAuth() { return SignIn.IsSignedIn(Service); }
 

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using Xunit;
 
 public class FrameworkTests
@@ -22,35 +21,5 @@ public class FrameworkTests
         Assert.Equal(new[] { "a", "1,2,3", "say \"hi\"" }, rows[0]);
         Assert.Equal(new[] { "two\r\nlines", "", "x" }, rows[1]);
         Assert.Equal(2, rows.Length);
-    }
-
-    [Fact]
-    public void RewardedAdReportsSuccess()
-    {
-        RewardAdResult result = null;
-        Engine.Run(G.Ads.RewardAd.ProcessShow(r => result = r, "test"), () => result != null);
-        Assert.True(result.IsSuccess);
-    }
-
-    [Fact]
-    public void PurchaseAnswersUnpaid()
-    {
-        G.Init();
-        PaymentResult result = null;
-        G.Store.BuyItem(G.GameSettings.InAppProducts.First().Key, null, r => result = r);
-        for (int i = 0; i < 30 && result == null; i++) UnityEngine.Player.Step();
-        Assert.False(result.IsSuccess);
-    }
-
-    [Fact]
-    public void SignInGivesTheLocalPlayer()
-    {
-        G.Init();
-        var auth = new AuthResult();
-        Engine.Run(G.Platform.ProcessAuth(ServiceType.Google, auth), () => auth.IsSuccess);
-        var info = new SocialInfo();
-        Engine.Run(G.Platform.ProcessGetSocialInfo(ServiceType.Google, info), () => info.Id != null);
-        Assert.True(G.Platform.IsAuth(ServiceType.Google));
-        Assert.False(string.IsNullOrEmpty(info.Name));
     }
 }

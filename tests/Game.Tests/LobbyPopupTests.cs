@@ -168,11 +168,14 @@ public class LobbyPopupTests
     public void LanguagePickedInTheOptionsTranslatesTheNextTexts()
     {
         Lobby();
-        Assert.Contains("priceText: Free", Play.Do("tap Top/Show_Shop\nwait 1\nscreen"));
-        Play.Do("key Escape\nwait 1\ntap Top/Show_Option\nwait 1\ntap Button_Language\nwait 1\ntap PopupLanguage(Clone)/m_grid/KO\nwait 1\n" +
-            "tap Button_Flag\nwait 1\ntap PopupPanel(Clone)/Close\nwait 1");
-        Assert.DoesNotMatch("PopupLanguage|PopupPanel", Play.Screen());
-        Assert.Contains("priceText: 무료", Play.Do("key Escape\nwait 1\ntap Top/Show_Shop\nwait 1\nscreen"));
+        foreach (var (lang, free) in new[] { ("KO", "무료"), ("EN", "Free") })
+        {
+            Play.Do($"tap Top/Show_Option\nwait 1\ntap Button_Language\nwait 1\ntap PopupLanguage(Clone)/m_grid/{lang}\nwait 1\n" +
+                "tap Button_Flag\nwait 1\ntap PopupPanel(Clone)/Close\nwait 1");
+            Assert.DoesNotMatch("PopupLanguage|PopupPanel", Play.Screen());
+            Assert.Contains("priceText: " + free, Play.Do("key Escape\nwait 1\ntap Top/Show_Shop\nwait 1\nscreen"));
+            Play.Do("key Escape\nwait 1");
+        }
     }
 
     // Leaving the account: "no" keeps it; "yes" removes it on the server and the boot starts a new guest with the same
@@ -241,6 +244,18 @@ public class LobbyPopupTests
         Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap PopupPetList(Clone)/Close\nwait 2\ntap Top/팻도감\nwait 1\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
         Assert.DoesNotContain("PopupOk_Custom", Play.Screen());
         Assert.Equal(200, Net_ST.I.INVEN_GEM);
+    }
+
+    // With the store set to paid (a test's own call), the money item grants its stars and saves them.
+    [Fact]
+    public void PaidMoneyItemGrantsAndSavesItsStars()
+    {
+        Lobby();
+        FieldInfo paid = typeof(Billing).GetField("s_isPaid", BindingFlags.Static | BindingFlags.NonPublic);
+        paid.SetValue(null, true);
+        try { Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x110", Play.Do("tap Top/Show_Shop\nwait 1\ntap Item_2/buyButton\nwait 2\nscreen")); }
+        finally { paid.SetValue(null, false); }
+        Assert.Equal("110", Val("gem"));
     }
 
     [Fact]

@@ -143,7 +143,7 @@ public class LobbyTests
         Global_Manager.m_IsScrollPlanetView = true;
         Play.Start("LobbyScene");
         string s = Play.Do("wait 2\nscreen");
-        Assert.Contains("Group_Planets/0/progressText: 100%", s);
+        Assert.DoesNotContain("Group_Planets/0/progress", s);                 // a full tree hides its share
         Assert.Contains("PopupClearPetGain(Clone)/m_Pet_Name: " + T("Owl"), s);
         Assert.Equal("{\"InfoList\":[[4,1,1]]}", Saved("pet_info"));
         Engine.Until(() => Global_Manager.m_Result_Data == null, 30);
@@ -191,7 +191,7 @@ public class LobbyTests
         Restart();
         string s = Play.Screen();
         Assert.Contains("HeartCount: 4", s);
-        Assert.Contains("Group_Planets/0/progressText: 100%", s);
+        Assert.DoesNotContain("Group_Planets/0/progress", s);
         Assert.True(Info.petInfo[4].isOpen);
         Assert.DoesNotContain("PopupSynopsis", s);
     }
@@ -218,7 +218,7 @@ public class LobbyTests
         Global_Manager.m_Result_Data = new Global_Manager.GameEndResult { resultPoint = 500 };
         Play.Start("LobbyScene");
         Engine.Until(() => Global_Manager.m_Result_Data == null, 30);
-        Assert.Contains($"progressText: {exp / 10}%", Play.Screen());
+        Assert.Equal(exp < 1000, Play.Screen().Contains($"Group_Planets/0/progressBox/progressText: {exp / 10}%"));
         Assert.Equal(owned ? 3 : 0, Info.petInfo.TryGetValue(4, out var pet) ? pet.level : 0);
         Assert.Equal("", Saved("pet_info"));
     }

@@ -11,7 +11,6 @@ using Xunit;
 public class StmTests
 {
     static SceneMain Main => Singleton<SceneMain>.I;
-    const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic;
 
     public StmTests() => Engine.NewProcess();
 
@@ -100,14 +99,10 @@ public class StmTests
     [InlineData("ko", "게임종료", "게임종료")]
     [InlineData("ZH_TW", "게임종료", "게임종료")]                        // the language's own column (a copy of Korean)
     [InlineData("en", "평화롭고 아름다운 행성들의 나라\n'플래닛 코스모스'", "A land of peaceful, beautiful planets\r\n'Planet Cosmos'")]
+    [InlineData("ar", "시작의 행성", "بكوك ةيادبلا")]                      // each Arabic run reversed in its place
     [InlineData("ar", "없는 글 ابج", "없는 글 ابج")]                    // no row: unchanged, not reversed
     public void TransReadsTheLanguageColumnOfTheSourceTextsRow(string lang, string source, string shown) =>
         InLanguage(lang, () => Assert.Equal(shown, STM.I.Trans(source)));
-
-    [Theory]
-    [InlineData("abابجc", "abجباc"), InlineData("ابج", "جبا"), InlineData("ا1بج د", "ا1جب د"), InlineData("xyz", "xyz")]
-    public void ArabicRunsAreReversedEachInItsPlace(string text, string shown) =>
-        Assert.Equal(shown, typeof(STM).GetMethod("Invert_ArabicText", Statics).Invoke(null, new object[] { text }));
 
     [Theory]
     [InlineData(true), InlineData(false)]
