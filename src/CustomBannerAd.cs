@@ -109,7 +109,7 @@ public class CustomBannerAd
     public void ChangeAdPosition(BannerAdPositionType positionType)
     {
         DefaultAdPosition = positionType;
-        SetViewStateRef(_isShowing, positionType);
+        CheckShow(positionType);
     }
 
     /// <summary>
@@ -506,8 +506,8 @@ public class CustomBannerAd
             _lastAdSize = adSize;
         }
 
-        var isSameAd = AdSize.Compare(_lastAdSize, _currentAdSize)
-                       && _lastPositionType == _currentPositionType;
+        var isSameAd = AdSize.Compare(adSize, _currentAdSize)
+                       && positionType == _currentPositionType;
 
         // The banner is already visible with the same size and position, so there is no reload.
         if (isSameAd && _isShowing)
@@ -585,8 +585,8 @@ public class CustomBannerAd
         Debug.Log("CustomBannerAd ProcessShow");
         _isWaitLoading = false;
 
-        var isSameAd = AdSize.Compare(_lastAdSize, _currentAdSize)
-                       && _lastPositionType == _currentPositionType;
+        var isSameAd = AdSize.Compare(adSize, _currentAdSize)
+                       && positionType == _currentPositionType;
 
         if (isSameAd && _isShowing && State == AdState.Showing)
         {
@@ -617,6 +617,8 @@ public class CustomBannerAd
 
         if (State == AdState.FailedToLoad)
         {
+            // Not showing, so the next show with the same layout loads again.
+            _isShowing = false;
             yield break;
         }
 

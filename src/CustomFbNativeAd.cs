@@ -133,7 +133,10 @@ public class CustomFbNativeAd
             else
             {
                 adInfo.NativeAd.RegisterGameObjectForImpression(adTarget, UICamera.mainCamera);
-                loadedAction(true, adInfo);
+                if (loadedAction != null)
+                {
+                    loadedAction(true, adInfo);
+                }
                 _loadedAdList.Add(adInfo);
                 IsLoading = false;
             }

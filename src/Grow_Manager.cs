@@ -335,8 +335,9 @@ public class Grow_Manager : Singleton<Grow_Manager>
         }
         lastPlanetProgress = planetProgress;
 
-        // Restores the atlas material after the stencil reveal.
+        // Restores the atlas material after the stencil reveal, and drops the stencil override.
         m_Plant.GetComponent<Renderer>().material = _mat;
+        m_Plant.CustomMaterialOverride.Remove(_mat);
         Destroy(_Plant.gameObject);
         Singleton<Match3_Manager>.I.m_Object_Planet.SetMask(0, Global_Manager.m_Select_Stage.m_Tree_Num);
         Singleton<Match3_Manager>.I.m_Object_Planet.SetCharAnimation(new string[] { "jump", "jump" }, true);

@@ -36,18 +36,26 @@ public class Lobby_PlanetScroll : MonoBehaviour
     protected float fastSwipeThresholdTime = 0.3f;
     protected float fastSwipeThresholdMinDistance = 25f;
     /// <summary>
-    /// Read from Screen.width at construction, so these do not follow later resolution changes.
+    /// Read from Screen.width in Awake (the engine refuses it while the component is constructed),
+    /// so these do not follow later resolution changes.
     /// </summary>
-    protected float fastSwipeThresholdMaxDistance = Screen.width * 0.5f;
+    protected float fastSwipeThresholdMaxDistance;
     /// <summary>
     /// Dragging this many pixels moves scrollValue by one planet; on a 1080-wide screen that is 810
     /// px.
     /// </summary>
-    protected float dragThreshold = Screen.width * 0.75f;
+    protected float dragThreshold;
 
     protected bool isForceScroll;
     protected float targetScrollValue;
     protected float targetScrollTime;
+
+    void Awake()
+    {
+        fastSwipeThresholdMaxDistance = Screen.width * 0.5f;
+        dragThreshold = Screen.width * 0.75f;
+    }
+
     public void Init(int scrollIndex)
     {
         isDrag = false;

@@ -69,11 +69,11 @@ public class MapData_Manager : Singleton<MapData_Manager>
 
     /// <summary>
     /// Picks num random cells without repeats. It stops early when candidates run out, so fewer
-    /// than num cells may be chosen.
+    /// than num cells may be chosen; with none left it picks none.
     /// </summary>
     void RandomSetting(List<Tile_XY> _randXY, List<Tile_XY> _listXY, int num, List<Tile_XY> _stoneXY = null, bool isBlock = true)
     {
-        for (int i = 0; i < num;)
+        for (int i = 0; i < num && _randXY.Count > 0;)
         {
             int _index = Random.Range(0, _randXY.Count);
             int _x = _randXY[_index].x;
@@ -91,9 +91,9 @@ public class MapData_Manager : Singleton<MapData_Manager>
             }
             else
             {
-                // Chains and bubbles need a coloured cell with block type above 1 that is not a
-                // stone and has a top of 0 or 5.
-                if(m_Map[_y][_x].m_color != 0 && m_Map[_y][_x].m_block != 0 && m_Map[_y][_x].m_block != 1 && !_stoneXY.Contains(new Tile_XY(_x, _y)))
+                // Chains and bubbles need a coloured cell (not 0 or 8, which hold no block) with
+                // block type above 1 that is not a stone and has a top of 0 or 5.
+                if(m_Map[_y][_x].m_color != 0 && m_Map[_y][_x].m_color != 8 && m_Map[_y][_x].m_block != 0 && m_Map[_y][_x].m_block != 1 && !_stoneXY.Contains(new Tile_XY(_x, _y)))
                 {
                     if (m_Map[_y][_x].m_top == 0 || m_Map[_y][_x].m_top == 5)
                     {

@@ -839,6 +839,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
         if(!File.Exists(m_dataPath + _name + ".txt"))
         {
             ShowPopup("파일 없음", _name + "에 해당하는 파일이 없습니다.");
+            SetState(MAPTOOL_STATE.NONE);
             return;
         }
         // The board is rebuilt before reading, so any cell or line the file does not mention keeps

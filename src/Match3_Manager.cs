@@ -884,6 +884,9 @@ public class Match3_Manager : Singleton<Match3_Manager> {
         _panel.GetComponent<UIPlayTween>().Play(false);
         yield return new WaitForSeconds(0.4f);
         _panel.SetActive(false);
+        // The confirm-exit popup closed over the pause popup: the game stays paused, unless it is
+        // leaving the scene.
+        if (m_POPUP_Pause.activeSelf && !Global_Manager.m_IsSceneChange) Time.timeScale = 0f;
     }
 
     public void Show_Fail_POPUP()
@@ -907,6 +910,7 @@ public class Match3_Manager : Singleton<Match3_Manager> {
     {
         if (is_requestOn)
         {
+            is_requestOn = false;
             m_Request.SetActive(true);
         }
         // Setting 6 then subtracting leaves 5 moves. This goes through the same request countdown

@@ -144,7 +144,7 @@ public class MatchPuzzle_boom : MatchPuzzle_block
         _missileObj.transform.localScale = Vector3.one;
 
         // ONCE colliders get angle 0. Angle matters only for MISSILE colliders, where 0/180 run
-        // horizontally and 90/270 vertically.
+        // vertically and 90/270 horizontally.
         _missileObj.AddComponent<MatchPuzzle_Missile>().Init(MatchPuzzle_Missile.Collider_Kind.ONCE, 0);
     }
 
@@ -305,8 +305,8 @@ public class MatchPuzzle_boom : MatchPuzzle_block
             float _x = _pos.x;
             float _y = _pos.y;
 
-            // Three horizontal missiles in each direction, from one block left, the centre and one
-            // block right, all sharing the row _y.
+            // Three vertical missiles in each direction (0 up, 180 down), from one block left, the
+            // centre and one block right, so three columns are cleared.
             Create_Missile(new Vector3(_x - MatchPuzzle_engine.m_Block_Size, _y), 0);
             Create_Missile(new Vector3(_x, _y), 0);
             Create_Missile(new Vector3(_x + MatchPuzzle_engine.m_Block_Size, _y), 0);

@@ -899,7 +899,10 @@ public class MatchPuzzle_engine : MonoBehaviour, MonoBehaviour_Event
 
     void StartHint()
     {
-        // The hint comes from the last successful Check_IsMatching search.
+        // The hint comes from the last successful Check_IsMatching search, which the tutorial
+        // skips: it shows its own finger instead.
+        if (m_playing_Tutorial)
+            return;
         m_TILE_LIST[hint_tile_num].m_block.Start_Hint(hint_ang);
     }
 

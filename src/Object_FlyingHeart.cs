@@ -5,10 +5,10 @@ public class Object_FlyingHeart : MonoBehaviour
 {
     public IEnumerator FlyHeart(Vector2 from, Vector2 to, float sec)
     {
-        // The control point is pushed 200 units perpendicular to from-to, bending the path into an
-        // arc.
-        Vector2 center = (from - to) * 0.5f;
-        center += (Vector2)transform.TransformPoint(Quaternion.Euler(0f, 0, -90 + Mathf.Atan2(center.y, center.x) * Mathf.Rad2Deg) * (Vector3.right * 200));
+        // The control point is the midpoint of from-to pushed 200 units perpendicular to it,
+        // bending the path into an arc.
+        Vector2 center = (from + to) * 0.5f;
+        center += (Vector2)transform.TransformPoint(Quaternion.Euler(0f, 0, -90 + Mathf.Atan2(from.y - to.y, from.x - to.x) * Mathf.Rad2Deg) * (Vector3.right * 200));
 
         float nowTime = 0;
         while (nowTime < sec)

@@ -33,6 +33,7 @@ public class Object_Fog : MonoBehaviour
         // Ignores repeated calls once the flag is set.
         if (isDestory)
             return;
+        isDestory = true;
 
         StartCoroutine(DestroyCloud(time));
     }

@@ -115,18 +115,18 @@ public class Object_InGamePlanet : Object_Planet
     }
 
     /// <summary>
-    /// Only the names and loop flags are set, with no Initialize call, so the new state takes
-    /// effect when the Spine component next rebuilds.
+    /// The loop flags are set before the names, as setting a name starts that animation with the
+    /// current loop flag.
     /// </summary>
     IEnumerator ResetAnimation(float duration)
     {
         yield return new WaitForSeconds(duration);
 
-        humanSpine.AnimationName = "idle_2";
-        animalSpine.AnimationName = "idle";
-
         humanSpine.loop = true;
         animalSpine.loop = true;
+
+        humanSpine.AnimationName = "idle_2";
+        animalSpine.AnimationName = "idle";
     }
 
     public void SetProgress(int startProgress, int endProgress, float value_0_1)

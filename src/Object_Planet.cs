@@ -378,6 +378,7 @@ public class Object_Planet : MonoBehaviour {
             treeSpine.CustomMaterialOverride.Add(beforeMaterial, newMaterial);
         } else {
             newMaterial.renderQueue = treeSpine.CustomMaterialOverride[beforeMaterial].renderQueue;
+            Destroy(treeSpine.CustomMaterialOverride[beforeMaterial]);
             treeSpine.CustomMaterialOverride[beforeMaterial] = newMaterial;
         }
         // This must run after the override is set so the new material and skeleton data take
@@ -400,10 +401,12 @@ public class Object_Planet : MonoBehaviour {
 
     public void ShowHelpMeObj(bool isShow, bool playAni) {
         if(gainPetObj != null) {
-            // The tween runs reversed to show the icon and forward to hide it. Activation is
-            // deferred to the finish callback so the icon stays visible while it scales out.
+            // The tween runs reversed to show the icon and forward to hide it. A tween runs only on
+            // an active object, so showing activates it first; hiding waits for the finish
+            // callback so the icon stays visible while it scales out.
             if (playAni) {
                 if (isShow) {
+                    gainPetObj.SetActive(true);
                     gainPetObj.GetComponent<TweenScale>().PlayReverse();
                 } else {
                     gainPetObj.GetComponent<TweenScale>().PlayForward();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using UnityEngine;
@@ -115,12 +116,13 @@ public class PlanetResData : Global_Manager.ICSVLoader
 		this.planetUnlockNum = int.Parse(data[4]);
 		this.treeSpineName = data[5];
 		this.treeSpineNumbers = Array.ConvertAll(data[6].Split(','), int.Parse);
-		this.treeSize = Array.ConvertAll(data[7].Split(','), float.Parse);
+		// The table's numbers use '.' whatever the device's locale.
+		this.treeSize = Array.ConvertAll(data[7].Split(','), s => float.Parse(s, CultureInfo.InvariantCulture));
 		// Position column holds three comma-separated floats x,y,z.
 		string[] coordinates = data[8].Split(',');
-		this.planetPosition.x = float.Parse(coordinates[0]);
-		this.planetPosition.y = float.Parse(coordinates[1]);
-		this.planetPosition.z = float.Parse(coordinates[2]);
+		this.planetPosition.x = float.Parse(coordinates[0], CultureInfo.InvariantCulture);
+		this.planetPosition.y = float.Parse(coordinates[1], CultureInfo.InvariantCulture);
+		this.planetPosition.z = float.Parse(coordinates[2], CultureInfo.InvariantCulture);
 		this.gainPetId = int.Parse(data[9]);
 	}
 }

@@ -244,7 +244,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
 
         // : 수신 실패일 경우
-        if (_result.m_netType == MSG_TYPE.SOCKET_TIMEOUT)
+        if (_result.m_netType == MSG_TYPE.SOCKET_TIMEOUT || _result.IsError != IS_ERROR.OK)
         {
             Net_ST.I.SetDisConnect();
             STM.I.ShowToast("Server not found", string.Empty);

@@ -696,9 +696,9 @@ public class SceneMain : Singleton<SceneMain> {
                 break;
 
             case UI_STATE.CHECK_JOIN:
-                // A successful join goes on to log in. A failed join leaves the player in the
-                // lobby without an account.
-                StartCoroutine(Net_ST.I.QUICK_JOIN(result => SetState(result.IsSuccess ? UI_STATE.CHECK_LOGIN : UI_STATE.READY_TOUCH)));
+                // A successful join goes on to log in. A failed join loads the player's saved data,
+                // as offline, without an account.
+                StartCoroutine(Net_ST.I.QUICK_JOIN(result => SetState(result.IsSuccess ? UI_STATE.CHECK_LOGIN : UI_STATE.LOAD_PLAYERINFO)));
                 break;
 
             case UI_STATE.CHECK_LOGIN:

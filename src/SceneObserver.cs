@@ -252,6 +252,7 @@ public class SceneObserver : MonoBehaviour
             if (string.IsNullOrEmpty(_s_type) == false)
             {
                 Net_ST.I.SAVETEXT("IS_FIRST_PLAY", "false");
+                m_isEventSkip = false;
                 m_UI_SATATE = UI_STATE.CHECK_POLICY;
                 yield break;
             }
@@ -261,6 +262,7 @@ public class SceneObserver : MonoBehaviour
             }
 
             yield return StartCoroutine(Net_ST.I.QUICK_LOGIN(null));
+            m_isEventSkip = false;
             m_UI_SATATE = UI_STATE.CHECK_POLICY;
         }
 	}

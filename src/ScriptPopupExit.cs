@@ -130,7 +130,9 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
     void OnEnable()
     {
         // Only the template rows stay registered, so a re-enabled popup does not keep stale
-        // entries before Check_List rebuilds them.
+        // entries before Check_List rebuilds them; the earlier clones go.
+        foreach (var _row in m_dicRow.Values) if (_row != m_item_rowObj) Destroy(_row);
+        foreach (var _row in m_3_dicRow.Values) if (_row != m_3_item_rowObj) Destroy(_row);
         m_dicRow.Clear();
         m_3_dicRow.Clear();
 

@@ -410,7 +410,7 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
                     textLabelobj.GetChild(i).localPosition =
                         textLabelobj.GetComponent<UILabel>().GetCharacterPositionAtIndex(matchIndexList[i] - i * 2, true);
                     textLabelobj.GetChild(i).localScale = Vector3.Lerp(Vector3.zero, Vector3.one * 0.5f, 
-                        lerpVal / maxCellHeight);
+                        lerpVal / Mathf.Abs(maxCellHeight - minCellHeight));
                     textLabelobj.GetChild(i).gameObject.SetActive(true);
                 }
                 else
@@ -441,7 +441,8 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
 
     public void OnNormalGacha()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        // A draw may have brought the last drawable pet to its cap since the buttons were set.
+        if (m_UI_SATATE != UI_STATE.READY_TOUCH || !CheckCanGacha())
             return;
 
         if (Net_ST.I.INVEN_GEM >= 100)
@@ -458,7 +459,7 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
 
     public void OnDailyGacha()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_SATATE != UI_STATE.READY_TOUCH || !CheckCanGacha())
             return;
 
         if (dailyGachaTime <= System.DateTime.Now)

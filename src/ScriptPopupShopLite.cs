@@ -170,7 +170,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
 
                             StartCoroutine(Net_ST.I.OFF_Load(loadData, () =>
                             {
-                                int isConsumeValue = string.IsNullOrEmpty(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]) ? 0 : int.Parse(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]);
+                                int isConsumeValue = string.IsNullOrEmpty(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]) ? 0 : ShopItemTypeStringParseToInt(m_buyClickedItem.itemType, loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]);
                                 isConsumeValue += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
 
                                 var saveData = new Dictionary<string, string>();
@@ -213,11 +213,24 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
 
                             StartCoroutine(Net_ST.I.OFF_Load(loadData, () =>
                             {
-                                int isConsumeValue = string.IsNullOrEmpty(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]) ? 0 : int.Parse(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]);
-                                isConsumeValue += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
-
                                 var saveData = new Dictionary<string, string>();
-                                saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), isConsumeValue.ToString());
+                                var savedValue = loadData[ShopItemTypeToString(m_buyClickedItem.itemType)];
+                                if (m_buyClickedItem.itemType == ShopItemType.Heart_Free)
+                                {
+                                    // The hours go onto the saved free-heart timer (JSON), as when bought with stars.
+                                    if (string.IsNullOrEmpty(savedValue) || savedValue.Length < 8)
+                                        Global_Manager.m_Player_Info.heartFreeInfo = new UserInfoData.HeartFreeInfo() { startTime = DateTime.Now };
+                                    else
+                                        Global_Manager.m_Player_Info.HeartFreeFromJson(savedValue);
+                                    Global_Manager.m_Player_Info.heartFreeInfo.freeTime += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
+                                    saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), Global_Manager.m_Player_Info.HeartFreeToJson());
+                                }
+                                else
+                                {
+                                    int isConsumeValue = string.IsNullOrEmpty(savedValue) ? 0 : ShopItemTypeStringParseToInt(m_buyClickedItem.itemType, savedValue);
+                                    isConsumeValue += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
+                                    saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), isConsumeValue.ToString());
+                                }
 
                                 StartCoroutine(Net_ST.I.OFF_Save(saveData, () =>
                                 {
@@ -286,7 +299,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
                             }
                             else
                             {
-                                int isConsumeValue = string.IsNullOrEmpty(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]) ? 0 : int.Parse(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]);
+                                int isConsumeValue = string.IsNullOrEmpty(loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]) ? 0 : ShopItemTypeStringParseToInt(m_buyClickedItem.itemType, loadData[ShopItemTypeToString(m_buyClickedItem.itemType)]);
                                 isConsumeValue += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
 
                                 var saveData = new Dictionary<string, string>();

@@ -66,7 +66,7 @@ public class ScriptPopupText : MonoBehaviour
 
         m_Ok_return += "|" + m_textInput.GetComponent<UIInput>().value;
 
-        eventBtn.Execute();
+        if (eventBtn != null) eventBtn.Execute();
     }
     public void Close()
     {

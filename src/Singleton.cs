@@ -63,11 +63,9 @@ public class Singleton<T> : MonoBehaviour, MonoBehaviour_Event where T : MonoBeh
         DontDestroyOnLoad(staticCoroutine);
         // The BGM fade runs on a host marked DontDestroyOnLoad, so it can keep going after this
         // scene unloads; the host destroys itself when the fade ends.
-        StartCoroutine(staticMono.DestroyStaticCoroutine(SoundManager.SmoothStopBGM(_soundIDs)));
+        staticMono.StartCoroutine(staticMono.DestroyStaticCoroutine(SoundManager.SmoothStopBGM(_soundIDs)));
         yield return new WaitForSeconds(1f);
         
-        // The scene is requested twice, once synchronously and once asynchronously.
-        SceneManager.LoadScene(_ID);
         AsyncOperation async = SceneManager.LoadSceneAsync(_ID);
         while (!async.isDone)
         {

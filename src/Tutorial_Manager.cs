@@ -207,8 +207,8 @@ public class Tutorial_Manager : Singleton<Tutorial_Manager>
         isMatching = false;
         SetActiveTextBubble(true);
         // Not awaited, and with _isFinger true, so the tap that skips typing is left set for
-        // FingerWait to consume.
-        StartCoroutine(ShowText(text, true));
+        // FingerWait to consume; it is stopped once the match is made.
+        Coroutine _hintText = StartCoroutine(ShowText(text, true));
         SetCollider(pos.x, pos.y, pos.z, pos.w);
 
         while (!CheckMatching())
@@ -218,6 +218,7 @@ public class Tutorial_Manager : Singleton<Tutorial_Manager>
             
         }
       
+        StopCoroutine(_hintText);
         SetActiveTextBubble(false);
         SetCollider(0, 0, 0, 0);
 

@@ -1,6 +1,7 @@
 using SimpleJSON;
 
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections.Generic;
 
@@ -46,11 +47,11 @@ public class UserInfoData
 	}
 
 	/// <summary>
-	/// The bound uses the owned pet count, not the slot list length.
+	/// A slot past the deploy list holds no pet.
 	/// </summary>
 	public bool IsDeploy(int petId, int slotId)
 	{
-		if (slotId < petInfo.Count)
+		if (slotId < petDeployInfoList.Count)
 			return petDeployInfoList[slotId] == petId;
 
 		else
@@ -75,7 +76,7 @@ public class UserInfoData
 	/// </summary>
 	public void DisplacePet(int petId, int slotId)
 	{
-		if (slotId < petInfo.Count)
+		if (slotId < petDeployInfoList.Count)
 		{
 			for (int i = 0; i < petDeployInfoList.Count; ++i)
 			{
@@ -193,8 +194,8 @@ public class UserInfoData
 	public string HeartFreeToJson()
 	{
 		JSONNode root = JSON.Parse("{}");
-		// Uses the current culture's "G" format, so saving and reading must share one culture.
-		root["Info"][0] = heartFreeInfo.startTime.ToString("G");
+		// The invariant culture's "G" format, so the device's culture may change between saving and reading.
+		root["Info"][0] = heartFreeInfo.startTime.ToString("G", CultureInfo.InvariantCulture);
 		root["Info"][1] = heartFreeInfo.freeTime.ToString();
 		return root.ToString();
 	}
@@ -204,7 +205,7 @@ public class UserInfoData
 		heartFreeInfo = new HeartFreeInfo();
 		JSONNode parse = JSON.Parse(jsonData);
 		// 시작 시간
-		heartFreeInfo.startTime = DateTime.ParseExact((string)parse["Info"][0], "G", null);
+		heartFreeInfo.startTime = DateTime.ParseExact((string)parse["Info"][0], "G", CultureInfo.InvariantCulture);
 		// 무한 대기 시간(N시간)
 		heartFreeInfo.freeTime = int.Parse((string)parse["Info"][1]);
 	}

@@ -241,9 +241,13 @@ public class LobbyPopupTests
         Net_ST.I.INVEN_GEM = 300;
         Assert.Contains("m_Pet_Name: Kitty", Play.Do("tap Top/팻도감\nwait 1\ntap OnNormalGacha\nwait 1\ntap PopupOk_Custom(Clone)/m_BtnOk\nwait 2\nscreen"));
         Assert.Equal(5, Info.petInfo[2].level);
-        Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap PopupPetList(Clone)/Close\nwait 2\ntap Top/팻도감\nwait 1\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
+        // In the same list and after it is opened again, no draw is offered.
+        Play.Do("tap PopupGachaResult(Clone)/Close\nwait 2\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
+        Assert.DoesNotContain("PopupOk_Custom", Play.Screen());
+        Play.Do("tap PopupPetList(Clone)/Close\nwait 2\ntap Top/팻도감\nwait 1\ntap OnNormalGacha\ntap OnDailyGacha\nwait 1");
         Assert.DoesNotContain("PopupOk_Custom", Play.Screen());
         Assert.Equal(200, Net_ST.I.INVEN_GEM);
+        Assert.Equal(new[] { 5, 5, 5 }, new[] { 1, 2, 3 }.Select(p => Info.petInfo[p].level));
     }
 
     // With the store set to paid (a test's own call), the money item grants its stars and saves them.
@@ -256,6 +260,25 @@ public class LobbyPopupTests
         try { Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: x110", Play.Do("tap Top/Show_Shop\nwait 1\ntap Item_2/buyButton\nwait 2\nscreen")); }
         finally { paid.SetValue(null, false); }
         Assert.Equal("110", Val("gem"));
+    }
+
+    // Free-heart hours sold for money go onto the saved timer (JSON) as those bought with stars do, twice over.
+    [Fact]
+    public void PaidFreeHeartHoursAddUpOnTheSavedTimer()
+    {
+        Lobby();
+        FieldInfo paid = typeof(Billing).GetField("s_isPaid", BindingFlags.Static | BindingFlags.NonPublic);
+        ShopItemInfoData item = Global_Manager.m_Shop_Item_Res.Single(i => i.itemType == ShopItemType.Heart_Free);
+        (item.buyType, item.price) = (ShopItemType.Money, 1200);
+        paid.SetValue(null, true);
+        try
+        {
+            for (int i = 0; i < 2; i++)
+                Assert.Contains("PopupOk_Reward(Clone)/m_textLabel: 1H", Play.Do("tap Top/Show_Shop_Heart\nwait 1\ntap Item_6/buyButton\nwait 2\nscreen\ntap PopupOk_Reward(Clone)/m_BtnOk\nwait 1\ntap PopupShopLite(Clone)/Close\nwait 2"));
+        }
+        finally { paid.SetValue(null, false); (item.buyType, item.price) = (ShopItemType.Star, 60); }
+        Assert.Matches("\\{\"Info\":\\[\".+\",\"2\"\\]\\}", Val("item_heartFreeCount"));
+        Assert.Contains("HeartTime: 119:5", Play.Screen());
     }
 
     [Fact]

@@ -243,6 +243,58 @@ public class LobbyTests
         Assert.Equal((a.heartFreeInfo.startTime, 3), (b.heartFreeInfo.startTime, b.heartFreeInfo.freeTime));
     }
 
+    // The heart that flies to the start button arcs through a point as far from both ends, off the straight line.
+    [Fact]
+    public void TheFlyingHeartArcsSymmetricallyBetweenItsEnds()
+    {
+        Play.Start("LobbyScene");
+        var heart = NGUITools.AddChild(Main.m_PopupParent.gameObject, Resources.Load<GameObject>("Inspector/Object_FlyingHeart")).GetComponent<Object_FlyingHeart>();
+        Vector2 from = new Vector2(-250, 560), to = new Vector2(0, -560);     // the heart counter to the start button
+        var path = new List<Vector2>();
+        Engine.Run(heart.FlyHeart(from, to, 0.8f), () => { path.Add(heart.transform.position); return path.Count > 25; });
+        Vector2 top = path.OrderBy(p => Math.Abs((to.x - from.x) * (p.y - from.y) - (to.y - from.y) * (p.x - from.x))).Last();
+        Assert.InRange((top - from).magnitude - (top - to).magnitude, -1f, 1f);
+        Assert.InRange((top - (from + to) * 0.5f).magnitude, 99f, 101f);      // half the control point's 200 off the line
+        Assert.Equal(to, path.Last());
+    }
+
+    // The planet table and the free-heart time read the same whatever the device's culture, and saved in one
+    // culture, the time reads back in another.
+    [Fact]
+    public void NumbersAndTimesReadTheSameInAnyCulture()
+    {
+        var invariant = Global_Manager.LoadCSVDataList<PlanetResData>("PropertyData/planet_res");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        var a = new UserInfoData { heartFreeInfo = new UserInfoData.HeartFreeInfo { startTime = new DateTime(2026, 12, 13, 21, 30, 5), freeTime = 3 } };
+        var b = new UserInfoData();
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            string saved = a.HeartFreeToJson();
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            b.HeartFreeFromJson(saved);
+            var german = Global_Manager.LoadCSVDataList<PlanetResData>("PropertyData/planet_res");
+            Assert.Equal(invariant.Select(p => (string.Join(" ", p.treeSize), p.planetPosition)), german.Select(p => (string.Join(" ", p.treeSize), p.planetPosition)));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(a.heartFreeInfo.startTime, b.heartFreeInfo.startTime);
+        Assert.Contains(invariant, p => p.treeSize.Any(s => s != (int)s));   // the table has fractions
+    }
+
+    // A deploy slot is a slot of the deploy list, however many pets are owned.
+    [Fact]
+    public void DeploySlotsAreThoseOfTheDeployList()
+    {
+        var a = new UserInfoData();
+        a.petInfo[3] = new UserInfoData.PetInfo { isOpen = true, level = 1 };
+        a.PlacePet(3, 1);                            // one pet owned, in the second slot
+        Assert.True(a.IsDeploy(3, 1));
+        a.DisplacePet(-1, 1);
+        Assert.Equal(new[] { -1, -1 }, a.petDeployInfoList);
+        for (int p = 1; p <= 3; p++) a.petInfo[p] = new UserInfoData.PetInfo { isOpen = true, level = 1 };
+        Assert.False(a.IsDeploy(3, 2));              // three pets, two slots: slot 2 holds none
+    }
+
     [Fact]
     public void AGuideIsReportedUnwatchedOnceEvenAcrossARestart()
     {

@@ -40,13 +40,13 @@ public class MapToolTests : IDisposable
         File.Copy(Saved + "/1_1_9.txt", Game + "/1_1_9.txt", true);
     }
 
-    // Plays stage 1-1 on level 9 (the saved map), past the guide and the ready sequence.
-    static MatchPuzzle_engine Stage()
+    // Plays stage 1-1 on level 9 (the saved map), past the guide and the ready sequence (or up to the guide).
+    static MatchPuzzle_engine Stage(bool play = true)
     {
         Global_Manager.m_Select_Stage = new StageData { m_ID = "010109", m_Planet_Num = 1, m_Tree_Num = 1, m_Level_Num = 9, m_GOAL_SCORE = 1500, m_SWICH_COUNT = 20, m_KIND_COUNT = 5 };
         Global_Manager.m_GAME_TYPE = Match3_Manager.GAME_TYPE.SWICHING;
         Play.Start("GameScene");
-        Play.Do("wait 4\ntap Popup_Guide/OK\nwait 4");
+        Play.Do(play ? "wait 4\ntap Popup_Guide/OK\nwait 4" : "wait 4");
         return Match3_Manager.I.m_engine;
     }
 
@@ -181,6 +181,21 @@ public class MapToolTests : IDisposable
         Assert.Equal(LINE_KIND.WOOD, Tile(0, 0).m_Dic_LineLink[90].m_type);
         Assert.Equal(LINE_KIND.IRON, Tile(7, 6).m_Dic_LineLink[180].m_type);
         Assert.Equal(4, eng.m_TILE_LIST.Sum(t => t.m_Dic_LineLink.Count));   // each line on the two tiles it parts
+    }
+
+    // More chains asked for than there are blocks: every block is chained, the empty cells (colour 8, which the
+    // tool does not write) get none, and no bubble is left to place (as built, before the board with no move is
+    // shuffled).
+    [Fact]
+    public void SavedMap_ChainsAndBubblesGoOnlyOnBlocks()
+    {
+        SaveMap(() => Play.Do("type Inputs/Input_CHAIN_num 64\ntype Inputs/Input_BUBBLE_num 1"));
+        string[] map = File.ReadAllLines(Game + "/1_1_9.txt");
+        map[5 + 7] = "2,8,0,0|2,8,0,0|2,8,0,0|" + string.Join("|", map[5 + 7].Split('|').Skip(3));
+        File.WriteAllLines(Game + "/1_1_9.txt", map);
+        MatchPuzzle_engine eng = Stage(play: false);
+        Assert.Equal(new[] { "0,7", "1,7", "2,7" }, eng.m_TILE_LIST.Where(t => t.m_block == null).Select(t => t.x + "," + t.y).OrderBy(c => c));
+        Assert.All(eng.m_TILE_LIST.Where(t => t.m_block != null), t => Assert.Equal(TOP_KIND.CHAIN_1, t.m_block.m_top_obj.m_type));
     }
 
     // Each control mode as the code plays it: which blocks die, and no mode but SWIPE spends a move.

@@ -168,7 +168,13 @@ public class StageTests
         Assert.True(M3.m_engine.m_playing_Tutorial);
         Assert.Contains("Clicked_Item_Hammer/Count: 1", Play.Screen());    // free items on the tutorial planet
         Assert.Contains("Error: collider off", Play.Do("tap " + Ui + "Item_Manager/Clicked_Item_Mix"));   // not its step yet
-        for (int i = 0; i < 5; i++) Play.Do("touch 360 1250\nwait 6");
+        bool hinted = false;                                                  // the tutorial's finger hints, not the board
+        for (int i = 0; i < 5; i++)
+        {
+            Play.Do("touch 360 1250");
+            for (int f = 0; f < 180; f++) { Player.Step(); hinted |= M3.m_engine.m_BLOCK_LIST.Any(b => b.transform.localEulerAngles.z != 0); }
+        }
+        Assert.False(hinted);
         Play.Do("drag 232.5 432.5 317.5 432.5\nwait 3");                  // the asked swap: (2,3) with (3,3)
         Assert.Equal(19, M3.m_SWICH_COUNT);
         Assert.True(M3.GetScore() >= 40);
@@ -182,6 +188,9 @@ public class StageTests
 
         Play.Do("tap UI Root/PopupParent/PopupOk_Reward(Clone)/m_BtnOk\nwait 2\ntap UI Root/Bottom/OnGameStartButtonClicked\nwait 8\ntap " + Pop + "Popup_Guide/OK\nwait 4");
         Assert.Contains("popup: " + Pop + "Popup_Pause", Play.Do("key Escape\nwait 1\nscreen"));
+        Assert.Equal(0f, Time.timeScale);
+        Play.Do($"tap {Pop}Popup_Pause/Button_Puase_Exit_Clicked\nwait 1\nkey Escape\nwait 1");   // back closes the exit question only
+        Assert.False(M3.m_POPUP_Pause_Out.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Assert.DoesNotContain("Popup_Pause", Play.Do("key Escape\nwait 1\nscreen"));
         Assert.Equal(1f, Time.timeScale);
