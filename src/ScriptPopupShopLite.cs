@@ -217,13 +217,7 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
                                 var savedValue = loadData[ShopItemTypeToString(m_buyClickedItem.itemType)];
                                 if (m_buyClickedItem.itemType == ShopItemType.Heart_Free)
                                 {
-                                    // The hours go onto the saved free-heart timer (JSON), as when bought with stars.
-                                    if (string.IsNullOrEmpty(savedValue) || savedValue.Length < 8)
-                                        Global_Manager.m_Player_Info.heartFreeInfo = new UserInfoData.HeartFreeInfo() { startTime = DateTime.Now };
-                                    else
-                                        Global_Manager.m_Player_Info.HeartFreeFromJson(savedValue);
-                                    Global_Manager.m_Player_Info.heartFreeInfo.freeTime += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
-                                    saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), Global_Manager.m_Player_Info.HeartFreeToJson());
+                                    saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), AddHeartFreeHours(savedValue));
                                 }
                                 else
                                 {
@@ -268,21 +262,8 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
                             if (m_buyClickedItem.itemType == ShopItemType.Heart_Free)
                             {
                                 var heartFreeString = loadData[ShopItemTypeToString(m_buyClickedItem.itemType)];
-                                if (string.IsNullOrEmpty(heartFreeString) || heartFreeString.Length < 8)
-                                {
-                                    Global_Manager.m_Player_Info.heartFreeInfo = new UserInfoData.HeartFreeInfo();
-                                    Global_Manager.m_Player_Info.heartFreeInfo.startTime = DateTime.Now;
-                                    Global_Manager.m_Player_Info.heartFreeInfo.freeTime = 0;
-                                }
-                                else
-                                {
-                                    Global_Manager.m_Player_Info.HeartFreeFromJson(heartFreeString);
-                                }
-
-                                Global_Manager.m_Player_Info.heartFreeInfo.freeTime += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
-
                                 var saveData = new Dictionary<string, string>();
-                                saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), Global_Manager.m_Player_Info.HeartFreeToJson());
+                                saveData.Add(ShopItemTypeToString(m_buyClickedItem.itemType), AddHeartFreeHours(heartFreeString));
                                 saveData.Add("gem", (Net_ST.I.INVEN_GEM - m_buyClickedItem.price).ToString());
                                 StartCoroutine(Net_ST.I.OFF_Save(saveData, () =>
                                 {
@@ -494,6 +475,27 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
             case ShopItemType.Heart_Free: return "icon_heart";
         }
         return string.Empty;
+    }
+
+    /// <summary>
+    /// Adds the clicked item's hours onto the saved free-heart timer, or onto a new one from now when
+    /// none is saved, and returns the timer as it is saved (JSON). Stars and money both buy them.
+    /// </summary>
+    string AddHeartFreeHours(string heartFreeString)
+    {
+        if (string.IsNullOrEmpty(heartFreeString) || heartFreeString.Length < 8)
+        {
+            Global_Manager.m_Player_Info.heartFreeInfo = new UserInfoData.HeartFreeInfo();
+            Global_Manager.m_Player_Info.heartFreeInfo.startTime = DateTime.Now;
+            Global_Manager.m_Player_Info.heartFreeInfo.freeTime = 0;
+        }
+        else
+        {
+            Global_Manager.m_Player_Info.HeartFreeFromJson(heartFreeString);
+        }
+
+        Global_Manager.m_Player_Info.heartFreeInfo.freeTime += m_buyClickedItem.count + m_buyClickedItem.bonusCount;
+        return Global_Manager.m_Player_Info.HeartFreeToJson();
     }
 
     public static int ShopItemTypeStringParseToInt(ShopItemType type, string value)
