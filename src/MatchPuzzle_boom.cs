@@ -122,8 +122,8 @@ public class MatchPuzzle_boom : MatchPuzzle_block
                 GameObject _boomEffObj = Singleton<Match3_Manager>.I.m_Effect_Bomb.Get(transform.parent);
                 _boomEffObj.transform.localPosition = _pos;
                 _boomEffObj.GetComponent<ParticleSystem>().Play();
-                var kk = _boomEffObj.GetComponent<Effect_AutoDestruct>();
-                kk.m_Pool = Singleton<Match3_Manager>.I.m_Effect_Bomb;
+                var _autoDestruct = _boomEffObj.GetComponent<Effect_AutoDestruct>();
+                _autoDestruct.m_Pool = Singleton<Match3_Manager>.I.m_Effect_Bomb;
                 break;
             case 2://미사일 기준 위 아래 라인
                 Create_Missile(_pos, 90);
@@ -297,8 +297,8 @@ public class MatchPuzzle_boom : MatchPuzzle_block
             GameObject _boomEffObj = Singleton<Match3_Manager>.I.m_Effect_Bomb.Get(transform.parent);
             _boomEffObj.transform.localPosition = _pos;
             _boomEffObj.GetComponent<ParticleSystem>().Play();
-            var kk = _boomEffObj.GetComponent<Effect_AutoDestruct>();
-            kk.m_Pool = Singleton<Match3_Manager>.I.m_Effect_Bomb;
+            var _autoDestruct = _boomEffObj.GetComponent<Effect_AutoDestruct>();
+            _autoDestruct.m_Pool = Singleton<Match3_Manager>.I.m_Effect_Bomb;
         }
         else if ((m_color == 3 && s_color == 1) || (s_color == 3 && m_color == 1))
         {
