@@ -316,7 +316,7 @@ public class MatchPuzzle_block : MonoBehaviour
 		Vector3 target;
 		// OBSTRUCT with colour 11 flies to the star counter and adds a star. Requested colours fly
 		// to the goal, and the rest go to the score bar.
-		if(m_type == BLOCK_TYPE.OBSTRUCT && m_color == 11)
+		if(m_type == BLOCK_TYPE.OBSTRUCT && m_color == MatchPuzzle_obstruct.StarBlock)
 		{
 			target = new Vector3(Singleton<Match3_Manager>.I.m_Sprite_Star_Count.localPosition.x, 110);
 		}
@@ -332,7 +332,7 @@ public class MatchPuzzle_block : MonoBehaviour
 		}
 		
 
-		if(_isRequest == true || (m_type == BLOCK_TYPE.OBSTRUCT && m_color == 11))
+		if(_isRequest == true || (m_type == BLOCK_TYPE.OBSTRUCT && m_color == MatchPuzzle_obstruct.StarBlock))
 		{
 			_trail = Singleton<Match3_Manager>.I.m_Effect_Trail.Get(transform);
 		}
@@ -365,7 +365,7 @@ public class MatchPuzzle_block : MonoBehaviour
 			yield return null;
 		}
 
-		if(m_type == BLOCK_TYPE.OBSTRUCT && m_color == 11)
+		if(m_type == BLOCK_TYPE.OBSTRUCT && m_color == MatchPuzzle_obstruct.StarBlock)
 		{
 			Singleton<Match3_Manager>.I.PlusStarCount();
 		}
@@ -389,7 +389,7 @@ public class MatchPuzzle_block : MonoBehaviour
 		}
 
 
-		if(_isRequest == true || (m_type == BLOCK_TYPE.OBSTRUCT && m_color == 11))
+		if(_isRequest == true || (m_type == BLOCK_TYPE.OBSTRUCT && m_color == MatchPuzzle_obstruct.StarBlock))
 		{
 			Singleton<Match3_Manager>.I.m_Effect_Trail.Push(_trail);
 		}

@@ -54,7 +54,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 				case MatchPuzzle_block.BLOCK_TYPE.BLOCK:		m_block.Start_GOTO_Point();											break;
 				case MatchPuzzle_block.BLOCK_TYPE.BOOM:			m_ENGINE.PushPOOL_BOOM(m_block.GetComponent<MatchPuzzle_boom>());	break;
 				case MatchPuzzle_block.BLOCK_TYPE.OBSTRUCT:
-					if(m_block.m_color != 11)
+					if(m_block.m_color != MatchPuzzle_obstruct.StarBlock)
 						m_ENGINE.PushPOOL_OBSTRUCT(m_block.GetComponent<MatchPuzzle_obstruct>());
 					else
 						m_block.Start_GOTO_Point();
