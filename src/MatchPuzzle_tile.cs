@@ -148,7 +148,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 				// A new tile is a clone of this one and builds its own links in turn, so the whole
 				// board grows by recursion from the first tile. The recursion depth grows with the
 				// board size.
-				target = (MatchPuzzle_tile)Instantiate(this, this.transform.parent);
+				target = Instantiate(this, this.transform.parent);
 				target.name = "tile_" + m_ENGINE.m_TILE_LIST.Count;
 				target.transform.localPosition = pos_next;
 				
@@ -172,7 +172,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 	/// </summary>
 	public void Tile_Boom(int _color, MatchPuzzle_block.BLOCK_STATE _newState = MatchPuzzle_block.BLOCK_STATE.DIE)
 	{
-		if (m_block == null || (int)m_block.m_type != (int)MatchPuzzle_block.BLOCK_TYPE.BLOCK || m_block.m_color != _color)
+		if (m_block == null || m_block.m_type != MatchPuzzle_block.BLOCK_TYPE.BLOCK || m_block.m_color != _color)
 			return;
 
 		if (m_isChecked)
@@ -219,7 +219,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 					{
 						if( 
 							tmp_target.m_Dic_BoomLink[angle].m_block == null
-							|| (int)tmp_target.m_Dic_BoomLink[angle].m_block.m_type != (int)MatchPuzzle_block.BLOCK_TYPE.BLOCK
+							|| tmp_target.m_Dic_BoomLink[angle].m_block.m_type != MatchPuzzle_block.BLOCK_TYPE.BLOCK
 							|| tmp_target.m_Dic_BoomLink[angle].m_block.GetState() == MatchPuzzle_block.BLOCK_STATE.DIE
 							|| tmp_target.m_Dic_BoomLink[angle].m_block.m_color != _color)
 							break;
@@ -257,7 +257,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 				if (!tmp_target.m_Dic_BoomLink.ContainsKey(angle)
 				|| tmp_target.m_Dic_BoomLink[angle].m_IsDrop
 				|| tmp_target.m_Dic_BoomLink[angle].m_block == null
-				|| (int)tmp_target.m_Dic_BoomLink[angle].m_block.m_type != (int)MatchPuzzle_block.BLOCK_TYPE.BLOCK
+				|| tmp_target.m_Dic_BoomLink[angle].m_block.m_type != MatchPuzzle_block.BLOCK_TYPE.BLOCK
 				|| tmp_target.m_Dic_BoomLink[angle].m_block.GetState() != MatchPuzzle_block.BLOCK_STATE.READY
 				|| tmp_target.m_Dic_BoomLink[angle].m_block.m_color != m_block.m_color)
 				{ 
@@ -303,7 +303,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 	/// </summary>
 	public bool				Tile_Match(SWIPE_BOOM_TYPE _type)
 	{
-		if (m_block == null || (int)m_block.m_type != (int)MatchPuzzle_block.BLOCK_TYPE.BLOCK || m_block.GetState() == MatchPuzzle_block.BLOCK_STATE.DIE)
+		if (m_block == null || m_block.m_type != MatchPuzzle_block.BLOCK_TYPE.BLOCK || m_block.GetState() == MatchPuzzle_block.BLOCK_STATE.DIE)
 			return false;
 
 		int minium = m_ENGINE.m_SR_SWIPE_Boom_Minimum;
@@ -1044,7 +1044,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 				{
 					case MatchPuzzle_engine.MOUSE_EVENT.DOWN:
 						m_ENGINE.Init_Drag();
-						if (m_block == null || (int)m_block.m_type != (int)MatchPuzzle_block.BLOCK_TYPE.BLOCK)
+						if (m_block == null || m_block.m_type != MatchPuzzle_block.BLOCK_TYPE.BLOCK)
 							break;
 						m_ENGINE.m_LINK_TILE.Add(this);
 						break;
