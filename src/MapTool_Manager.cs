@@ -355,7 +355,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
         {
             // The enum steps to the next value and wraps to CHAIN_1 when it reaches the END
             // sentinel. Any new TOP_KIND value must be placed before END.
-            m_top_num = (TOP_KIND)(m_top_num + 1);
+            m_top_num = m_top_num + 1;
             if (m_top_num == TOP_KIND.END)
                 m_top_num = TOP_KIND.CHAIN_1;
 
@@ -366,7 +366,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
         else if(m_select_kind == SELECTED_KIND.ROOT)
         {
             // This wraps to GLASS at the END sentinel, so ROOT_KIND values must stay before END.
-            m_root_num = (ROOT_KIND)(m_root_num + 1);
+            m_root_num = m_root_num + 1;
             if (m_root_num == ROOT_KIND.END)
                 m_root_num = ROOT_KIND.GLASS;
 
@@ -377,7 +377,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
         else if(m_select_kind == SELECTED_KIND.LINE)
         {
             // This wraps to WOOD at the END sentinel, so LINE_KIND values must stay before END.
-            m_line_num = (LINE_KIND)(m_line_num + 1);
+            m_line_num = m_line_num + 1;
             if (m_line_num == LINE_KIND.END)
                 m_line_num = LINE_KIND.WOOD;
 
@@ -562,7 +562,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
             {
                 // Only empty cells, NORMAL cells and cells with number 0 are re-rolled. Special
                 // and obstacle blocks with a nonzero number are left alone.
-                if ((int)m_Map[i][j].m_kind_Block == 0 || m_Map[i][j].m_kind_Block == BLOCK_KIND.NORMAL || m_Map[i][j].m_block_num == 0)
+                if (m_Map[i][j].m_kind_Block == BLOCK_KIND.NONE || m_Map[i][j].m_kind_Block == BLOCK_KIND.NORMAL || m_Map[i][j].m_block_num == 0)
                     m_Map[i][j].SetKind(BLOCK_KIND.NORMAL, UnityEngine.Random.Range(1, m_rand_num + 1));
             }
         }
