@@ -303,7 +303,7 @@ public class Item_Manager : Singleton<Item_Manager>
     {
         // Each new popup is placed 10 depth levels above the ones already open, starting at 100.
         int popupDepth = 100 + popupParent.childCount * 10;
-        GameObject popup = GameObject.Instantiate(popupPrefab) as GameObject;
+        GameObject popup = GameObject.Instantiate(popupPrefab);
         popup.SetActive(true);
         popup.transform.parent = popupParent.transform;
         popup.transform.localScale = popupParent.transform.localScale;
