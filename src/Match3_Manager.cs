@@ -537,8 +537,8 @@ public class Match3_Manager : Singleton<Match3_Manager> {
     {
         // Pet bonus is a percent of the base score from the color's own type plus SCORE_ALL. For
         // example, 100 points with 20 and 10 pet points add 30, truncated to int.
-        float temp = (((float)_score * ((float)CheckPetAbilityPoint(_type) * 0.01f)) + ((float)_score * ((float)CheckPetAbilityPoint(PetSkillType.SCORE_ALL) * 0.01f)));
-        m_score += _score + (int)temp;
+        float petBonus = (((float)_score * ((float)CheckPetAbilityPoint(_type) * 0.01f)) + ((float)_score * ((float)CheckPetAbilityPoint(PetSkillType.SCORE_ALL) * 0.01f)));
+        m_score += _score + (int)petBonus;
         // A running count-up is stopped and restarted; MoveScore continues from the value shown so
         // far.
         if (m_handle_score != null)
@@ -548,7 +548,7 @@ public class Match3_Manager : Singleton<Match3_Manager> {
         m_handle_score = StartCoroutine(MoveScore());
 
         // Returns base plus bonus so callers can show the exact amount added.
-        return _score + (int)temp;
+        return _score + (int)petBonus;
     }
 
     public void Tutorial_Request()
