@@ -239,8 +239,8 @@ public class MatchPuzzle_block : MonoBehaviour
 			// _nowSpeed is a distance per frame, not per second. Each call adds
 			// gravity*80*deltaTime, and the result is capped at 800. Starting from 0, the first
 			// step is 1 unit. With gravity 1 at 0.02 s per frame, speed grows by 1.6 a frame.
-			float tmp = _nowSpeed + ( m_ENGINE.m_gravity * _AddPer * Time.deltaTime);
-			_nowSpeed = (tmp < _MoveSpeed) ? (_nowSpeed <= 0 ? 1 : tmp) : _MoveSpeed;		
+			float nextSpeed = _nowSpeed + ( m_ENGINE.m_gravity * _AddPer * Time.deltaTime);
+			_nowSpeed = (nextSpeed < _MoveSpeed) ? (_nowSpeed <= 0 ? 1 : nextSpeed) : _MoveSpeed;		
 
 			Vector3 speed_to_tile = Vector3.Normalize(_tile.transform.localPosition - transform.localPosition) * _nowSpeed;
 			transform.localPosition += speed_to_tile;
