@@ -256,17 +256,17 @@ public class TileData : BaseData
 	{
 		// Choosing the top kind already shown clears the layer instead, so a second click with the
 		// same selection acts as a toggle.
-		string old_name = GetSpriteName(_kind);
+		string sprite_name = GetSpriteName(_kind);
 
 		m_kind_Top = _kind;
-		if (old_name == m_sprite_top.spriteName)
+		if (sprite_name == m_sprite_top.spriteName)
 		{
 			m_sprite_top.spriteName = null;
 			m_kind_Top = TOP_KIND.NONE;
 		}
 		else
 		{
-			m_sprite_top.spriteName = old_name;
+			m_sprite_top.spriteName = sprite_name;
 			if (m_kind_Top != TOP_KIND.NONE)
 			{
 				m_sprite_top.MakePixelPerfect();
@@ -276,19 +276,19 @@ public class TileData : BaseData
 
 	public void SetKind(ROOT_KIND _kind)
 	{
-		string old_name = GetSpriteName(_kind);
+		string sprite_name = GetSpriteName(_kind);
 
 		m_kind_Root = _kind;
 		// Same toggle rule as the top layer: picking the shown root kind removes it and resets the
 		// kind to NONE.
-		if (old_name == m_sprite_root.spriteName)
+		if (sprite_name == m_sprite_root.spriteName)
 		{
 			m_sprite_root.spriteName = null;
 			m_kind_Root = ROOT_KIND.NONE;
 		}
 		else
 		{
-			m_sprite_root.spriteName = old_name;
+			m_sprite_root.spriteName = sprite_name;
 			if (m_kind_Root != ROOT_KIND.NONE)
 			{
 				m_sprite_root.MakePixelPerfect();
