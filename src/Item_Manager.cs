@@ -210,15 +210,15 @@ public class Item_Manager : Singleton<Item_Manager>
 			param.Add("item_hammer", m_hammer_count.ToString());
 			StartCoroutine(Net_ST.I.OFF_Save(param, null, false));
 		}
-		// 85 is one tile step: nine colliders cover the 3x3 area centred on the hit tile.
-		float _x = _tilePos.x - 85,
-			  _y = _tilePos.y + 85;
+		// TILE_SIZE is one tile step: nine colliders cover the 3x3 area centred on the hit tile.
+		float _x = _tilePos.x - Global_Manager.TILE_SIZE,
+			  _y = _tilePos.y + Global_Manager.TILE_SIZE;
 
 		for( int i = 0; i < 3; i++ )
 		{
 			for( int t = 0; t < 3; t++ )
 			{
-				Create_Tile( new Vector3( _x + t * 85, _y - i * 85 ) );
+				Create_Tile( new Vector3( _x + t * Global_Manager.TILE_SIZE, _y - i * Global_Manager.TILE_SIZE ) );
 			}
 		}
 		Disable_Hammer();
