@@ -296,25 +296,25 @@ public class MapData_Manager : Singleton<MapData_Manager>
                 string[] _line = _text.Split( '|' );
                 foreach( string _t in _line )
                 {
-                    string[] _index = _t.Split( ',' );
+                    string[] _fields = _t.Split( ',' );
                     // Rows end with a trailing "|", so the last, empty field is skipped.
                     if( x == _line.Length - 1 )
                         break;
                     switch( index )
                     {
                         case 0 :    // Tile
-                            m_Map[y][x].SetKind( int.Parse( _index[0] )
-                                               , int.Parse( _index[1] )
-                                               , int.Parse( _index[2] )
-                                               , int.Parse( _index[3] ) );
+                            m_Map[y][x].SetKind( int.Parse( _fields[0] )
+                                               , int.Parse( _fields[1] )
+                                               , int.Parse( _fields[2] )
+                                               , int.Parse( _fields[3] ) );
                             break;
                         case 1 :    // Line - vertical
                             m_line_vertical[y][x]
-                                = int.Parse( _index[0] );
+                                = int.Parse( _fields[0] );
                             break;
                         case 2 :    // Line - horizontal
                             m_line_horizontal[y][x]
-                                = int.Parse( _index[0] );
+                                = int.Parse( _fields[0] );
                             break;
                         default :
                             break;
