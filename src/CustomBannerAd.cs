@@ -330,7 +330,7 @@ public class CustomBannerAd
             Debug.Log(string.Format("ASNDLK2nklsad: dpi: {0}", Screen.dpi));
         }
 
-        return (int) (Screen.width / Mathf.Max(1, Mathf.RoundToInt(Screen.dpi / 160f)));
+        return Screen.width / Mathf.Max(1, Mathf.RoundToInt(Screen.dpi / 160f));
     }
 
     private int CalculateBannerHeight()
@@ -342,7 +342,7 @@ public class CustomBannerAd
 
         // For example, 1920 px at 420 dpi rounds to a factor of 3, giving 640, which falls in the
         // 50 band.
-        var screenHeight = (int) (Screen.height / Mathf.Max(1, Mathf.RoundToInt(Screen.dpi / 160f)));
+        var screenHeight = Screen.height / Mathf.Max(1, Mathf.RoundToInt(Screen.dpi / 160f));
 
         if (screenHeight <= 400)
         {

@@ -138,7 +138,7 @@ public class Object_Planet : MonoBehaviour {
                     if(plantHighLevel == null) {
                         // Only one overlay is cloned. Later stages rename it and raise its depth
                         // so it stays above the template it was copied from.
-                        plantHighLevel = (GameObject.Instantiate(plantClipPanel.transform.GetChild(0), plantClipPanel.transform) as Transform).GetComponent<UISprite>(); 
+                        plantHighLevel = GameObject.Instantiate(plantClipPanel.transform.GetChild(0), plantClipPanel.transform).GetComponent<UISprite>(); 
                     }
 
                     plantHighLevel.spriteName = Global_Manager.GetPlanetSpriteName(m_ID, level);

@@ -27,7 +27,7 @@ public class STM
     private Dictionary<string, string[][]> Dic_DataTable = new Dictionary<string, string[][]>();
     private STM()
     {
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         try
         {
             NET_SOCKET = GameObject.Find("GUI_Mgr").GetComponent<NetSocket>();
