@@ -76,7 +76,7 @@ public class PlanetResData : Global_Manager.ICSVLoader
 		// Reaching the total snaps progress to exactly 100, hiding rounding loss.
 		if (editExp >= fullExp)
 		{
-			planetProgressPoint = 100;
+			planetProgressPoint = Global_Manager.PLANT_PROGRESS_MAX;
 		}
 
 		if (plantLevel > subStages.Count)
