@@ -121,10 +121,10 @@ public class Object_Planet : MonoBehaviour {
         SetPlanetPosition(selectPlanet.planetPosition);
         SetPlanetObjects(false, false);
 
-        int nowLevel = 0;
+        int planetProgress = 0;
         int plantLevel = 1;
-        int nowProgress = Global_Manager.m_Player_Info.planetInfo[m_ID].planetFullExp;
-        selectPlanet.CalcPlanetProgress(nowProgress, out nowLevel, out plantLevel);
+        int fullExp = Global_Manager.m_Player_Info.planetInfo[m_ID].planetFullExp;
+        selectPlanet.CalcPlanetProgress(fullExp, out planetProgress, out plantLevel);
 
         UISprite plantHighLevel = null;
         unlockLevel = selectPlanet.planetUnlockNum;
@@ -164,18 +164,18 @@ public class Object_Planet : MonoBehaviour {
         } else {
             // Progress at or above GROW_PROGRESS_MAX gives a value past 1; the clip offsets are
             // then extrapolated past their end points, because Mathf.Lerp clamps its t to 0..1.
-            SetPlanetGrowth(nowLevel / GROW_PROGRESS_MAX);
+            SetPlanetGrowth(planetProgress / GROW_PROGRESS_MAX);
         }
 
         petSlotList.ForEach(item => item.Awake());
         RefreshPetSlot();
-        ShowProgressBox(nowLevel < Global_Manager.PLANT_PROGRESS_MAX);
-        SetProgressBoxValue(nowLevel);
+        ShowProgressBox(planetProgress < Global_Manager.PLANT_PROGRESS_MAX);
+        SetProgressBoxValue(planetProgress);
         SetPlantSpine(plantLevel);
         SetHelpPetIcon(selectPlanet.gainPetId);
         // The help-me icon shows only on an opened planet that has a pet to gain, has reached its
         // unlock level and is not yet at full progress.
-        ShowHelpMeObj(lastOpenInfo && selectPlanet.gainPetId != -1 && plantLevel >= unlockLevel && nowLevel < Global_Manager.PLANT_PROGRESS_MAX, false);
+        ShowHelpMeObj(lastOpenInfo && selectPlanet.gainPetId != -1 && plantLevel >= unlockLevel && planetProgress < Global_Manager.PLANT_PROGRESS_MAX, false);
         
         if(plantLevel >= unlockLevel) {
             MakeButterfly(Random.Range(2, 4));
@@ -250,18 +250,18 @@ public class Object_Planet : MonoBehaviour {
         }
     }
 
-    protected void MakeFog(int nowLevel) {
+    protected void MakeFog(int planetProgress) {
         NGUITools.DestroyChildren(m_Layer_Fog.transform);
 
-        if(nowLevel <= 0) {
+        if(planetProgress <= 0) {
             return;
         }
 
         int fogMax = 10;
         // Fog count grows with progress out of 10. For example, with PLANT_PROGRESS_MAX of 100 and
-        // level 45, this gives 4 puffs. The float result is truncated, so low progress can give
+        // progress 45, this gives 4 puffs. The float result is truncated, so low progress can give
         // zero.
-        int myFog = (int)(fogMax * ((float)nowLevel / (float)Global_Manager.PLANT_PROGRESS_MAX));
+        int myFog = (int)(fogMax * ((float)planetProgress / (float)Global_Manager.PLANT_PROGRESS_MAX));
         for (int i = 0; i < myFog; i++) {
             Vector2 rand = Random.insideUnitCircle;
             Vector2 randPos = new Vector2(rand.x * 150f, rand.y * 200f);
