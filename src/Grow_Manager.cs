@@ -65,8 +65,8 @@ public class Grow_Manager : Singleton<Grow_Manager>
 
         // The planet's stored full exp already includes this stage's game_exp, so it is subtracted
         // to recover the pre-stage value, clamped at 0.
-        int _temp = Global_Manager.m_Player_Info.planetInfo[Global_Manager.m_Select_Stage.m_Planet_Num].planetFullExp - game_exp;
-        Plants_current_exp = Global_Manager.m_Planet_Res[Global_Manager.m_Select_Stage.m_Planet_Num].CalcPlantRelativeExp(_temp > 0 ? _temp : 0);
+        int _prevExp = Global_Manager.m_Player_Info.planetInfo[Global_Manager.m_Select_Stage.m_Planet_Num].planetFullExp - game_exp;
+        Plants_current_exp = Global_Manager.m_Planet_Res[Global_Manager.m_Select_Stage.m_Planet_Num].CalcPlantRelativeExp(_prevExp > 0 ? _prevExp : 0);
 
         current_Level = Global_Manager.m_Select_Stage.m_Tree_Num;
         max_Level = Global_Manager.m_Planet_Res[Global_Manager.m_Select_Stage.m_Planet_Num].treeSpineNumbers.Length;
@@ -221,8 +221,8 @@ public class Grow_Manager : Singleton<Grow_Manager>
         Vector3 target = m_list_star[current_Level - 1].transform.localPosition;
         float _t = 0;
         Vector3 myPos = thumb.localPosition;
-        int _abs = UnityEngine.Random.Range(0, 2) == 0 ? 1 : -1;
-        Vector3 point = new Vector3(300 * _abs, UnityEngine.Random.Range(-300, 300));
+        int _sign = UnityEngine.Random.Range(0, 2) == 0 ? 1 : -1;
+        Vector3 point = new Vector3(300 * _sign, UnityEngine.Random.Range(-300, 300));
         Vector3 p1 = default(Vector3);
         Vector3 p2 = default(Vector3);
 
