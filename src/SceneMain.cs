@@ -329,7 +329,7 @@ public class SceneMain : Singleton<SceneMain> {
 		}
 	}
 
-    IEnumerator StartGameAnimation(string stageId, int plantId)
+    IEnumerator StartGameAnimation(string stageId, int planetId)
     {
         // Scrolling and the floating objects are stopped so input cannot move the selection during
         // the start animation.
@@ -602,9 +602,9 @@ public class SceneMain : Singleton<SceneMain> {
                 break;
 
             case "ok_건의한다":
-                var _gomoe = _type.Substring(_type.IndexOf('|') + 1);
-                Debug.Log("내용전달 : " + _gomoe);
-                Net_ST.I.Call_MailAdmin(this, "건의합니다", _gomoe, "신고");
+                var _content = _type.Substring(_type.IndexOf('|') + 1);
+                Debug.Log("내용전달 : " + _content);
+                Net_ST.I.Call_MailAdmin(this, "건의합니다", _content, "신고");
                 break;
 
             case "ok_닉네임변경_입력":
