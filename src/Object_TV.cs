@@ -79,10 +79,10 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
     /// </summary>
     public void OnMoveFinish()
     {
-        StartCoroutine(WaitForNextBottle());
+        StartCoroutine(WaitForNextPass());
     }
 
-    IEnumerator WaitForNextBottle()
+    IEnumerator WaitForNextPass()
     {
         yield return new WaitForSeconds(waitTime);
 
@@ -117,7 +117,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
     /// </summary>
     IEnumerator ShowSmooth(bool isShow)
     {
-        UISprite bottle = tvObj.GetComponent<UISprite>();
+        UISprite tv = tvObj.GetComponent<UISprite>();
 
         float nowValue = isShow ? 0f : 1f;
         float maxValue = isShow ? 1f : 0f;
@@ -129,7 +129,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
         {
             nowTime += Time.deltaTime;
 
-            bottle.alpha = Mathf.Lerp(nowValue, maxValue, nowTime / tweenTime);
+            tv.alpha = Mathf.Lerp(nowValue, maxValue, nowTime / tweenTime);
 
             yield return null;
         }
