@@ -547,7 +547,7 @@ public class STM
     {
         // The cache file name is the URL's string hash, so two URLs with the same hash share one
         // file. The hash value is not guaranteed to be the same across runtimes.
-        string _findPath = Path.Combine(PathHelper.persistentDataPath, "Banner/" + _textureUrl.GetHashCode()); ;
+        string _findPath = Path.Combine(PathHelper.persistentDataPath, "Banner/" + _textureUrl.GetHashCode());
         STM.Texture2DResult _textureResult = new STM.Texture2DResult();
         try
         {

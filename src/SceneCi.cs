@@ -411,7 +411,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
             return null;
         }
 
-        var go = GameObject.Instantiate(_Prefab) as GameObject;
+        var go = GameObject.Instantiate(_Prefab);
         go.SetActive(true);
         go.transform.parent = m_PopupParent.transform;
         go.transform.localScale = m_PopupParent.transform.localScale;

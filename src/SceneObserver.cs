@@ -279,7 +279,7 @@ public class SceneObserver : MonoBehaviour
 			return null;
 		}
 
-		GameObject go = GameObject.Instantiate(_Prefab) as GameObject;
+		GameObject go = GameObject.Instantiate(_Prefab);
 		go.SetActive(true);
 		go.transform.parent = m_PopupParent.transform;
 		go.transform.localScale = m_PopupParent.transform.localScale;
