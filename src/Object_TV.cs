@@ -33,7 +33,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
     private float nowWaitTime;
 
     private bool m_tableRepaint;
-    private float m_isScrollStop = -10f;
+    private float m_scrollStopTime = -10f;
     private float m_dtNext = -5f;
     private int m_moveTarget, m_moveOrigin;
     private bool m_doScroll = false;
@@ -60,13 +60,13 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
         Vector2 v_screen = NGUITools.FindInParents<UIPanel>(gameObject).GetViewSize();
         // Starting at 1.1 times the view width, with the end point mirrored to the negative side,
         // keeps the TV off-screen at both ends of a pass.
-        Vector2 temp = new Vector2(v_screen.x * 1.1f, UnityEngine.Random.Range(minYPos, maxYPos));
+        Vector2 target = new Vector2(v_screen.x * 1.1f, UnityEngine.Random.Range(minYPos, maxYPos));
 
 
         TweenPosition tween = GetComponent<TweenPosition>();
-        tween.from = temp;
-        temp.x *= -1;
-        tween.to = temp;
+        tween.from = target;
+        target.x *= -1;
+        tween.to = target;
 
         // ResetToBeginning after PlayForward snaps the tween back to its start, so every pass
         // begins from the right edge.
@@ -242,11 +242,11 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
             }
         }
 
-        // After a press, scrolling and animation pause for m_isScrollStop seconds of unscaled
+        // After a press, scrolling and animation pause for m_scrollStopTime seconds of unscaled
         // time.
-        if (m_isScrollStop > 0)
+        if (m_scrollStopTime > 0)
         {
-            m_isScrollStop -= Time.unscaledDeltaTime;
+            m_scrollStopTime -= Time.unscaledDeltaTime;
             return;
         }
 
@@ -568,7 +568,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
     /// </summary>
     public void Press_URL()
     {
-        m_isScrollStop = 4f;
+        m_scrollStopTime = 4f;
         m_item_table.GetComponent<UICenterOnChild>().enabled = true;
     }
 }
