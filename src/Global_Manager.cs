@@ -50,11 +50,11 @@ public static class Global_Manager
 			if (m_planet_res == null)
 			{
 				m_planet_res = new Dictionary<int, PlanetResData>();
-				var temp = LoadCSVDataList<PlanetResData>("PropertyData/planet_res");
-				for (int i = 0; i < temp.Count; ++i)
+				var loadedList = LoadCSVDataList<PlanetResData>("PropertyData/planet_res");
+				for (int i = 0; i < loadedList.Count; ++i)
 				{
 					// Duplicate index values in the table throw on Add.
-					m_planet_res.Add(temp[i].index, temp[i]);
+					m_planet_res.Add(loadedList[i].index, loadedList[i]);
 				}
 			}
 

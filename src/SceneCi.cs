@@ -387,13 +387,13 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
                 // Make_Popup returns null while any popup is under m_PopupParent, so this retries
                 // each frame until that popup closes and the state stays NONE meanwhile.
-                var _go_2 = Make_Popup(m_PopupPolicy);
-                if (_go_2 == null)
+                var _popup = Make_Popup(m_PopupPolicy);
+                if (_popup == null)
                 {
                     return;
                 }
                 
-                _go_2.GetComponent<ScriptPopupPolicy>().Init_Callback(this, "CallBack", "ok_약관동의", "ok_약관거부");
+                _popup.GetComponent<ScriptPopupPolicy>().Init_Callback(this, "CallBack", "ok_약관동의", "ok_약관거부");
                 STD.I.m_isView_MainPolicy = VIEW_STATE.SHOWING;
                 break;
 
