@@ -99,7 +99,7 @@ public class ScriptPopupBottle : MonoBehaviour, MonoBehaviour_Event
 
                 var _dicSave = new System.Collections.Generic.Dictionary<string, string>();
                 // Adds 50 gems to the local count and saves the total.
-                _dicSave.Add("gem", ((int)Net_ST.I.INVEN_GEM + 50).ToString());
+                _dicSave.Add("gem", (Net_ST.I.INVEN_GEM + 50).ToString());
 
                 StartCoroutine(Net_ST.I.OFF_Save(_dicSave, delegate ()
                 {

@@ -84,7 +84,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
                 G.Ads.BannerAd.SetViewStateRef (false);
                 FbNativeAd.gameObject.SetActive(false);
 
-                m_textLabel.GetComponent<UILabel>().topAnchor.absolute = (int)(m_frame.bottomAnchor.absolute + 130);
+                m_textLabel.GetComponent<UILabel>().topAnchor.absolute = m_frame.bottomAnchor.absolute + 130;
                 m_BtnOk.SetActive(false);
                 m_BtnCancel.SetActive(false);
                 m_BtnClose.SetActive(true);

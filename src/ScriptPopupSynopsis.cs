@@ -220,7 +220,7 @@ public class ScriptPopupSynopsis : MonoBehaviour
 				loopBreak = true;
 			}
 
-			targetObj.localPosition = (Vector2)Vector2.Lerp(from, to, nowTime / sec);
+			targetObj.localPosition = Vector2.Lerp(from, to, nowTime / sec);
 			
 			yield return null;
 		}
