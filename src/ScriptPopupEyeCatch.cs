@@ -28,8 +28,7 @@ public class ScriptPopupEyeCatch : MonoBehaviour
     private void Start()
     {
 		G.Ads.BannerAd.SetViewStateRef (false);
-        UIPlayTween m_tp = GetComponent<UIPlayTween>();
-        m_tp.Play(true);
+        GetComponent<UIPlayTween>().Play(true);
     }
 
     void Update()

@@ -147,11 +147,11 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
     }
     public void Button_Language()
     {
-        GameObject popup = Make_Popup(m_PopupLanguage);
+        Make_Popup(m_PopupLanguage);
     }
     public void Button_Flag()
     {
-        GameObject popup = Make_Popup(m_PopupFlag);
+        Make_Popup(m_PopupFlag);
     }
 	public void Button_Support()
     {

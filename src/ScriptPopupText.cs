@@ -47,9 +47,7 @@ public class ScriptPopupText : MonoBehaviour
     }
     void Update()
     {
-        UI_STATE _state = m_UI_SATATE;
-
-        switch (_state)
+        switch (m_UI_SATATE)
         {
             case UI_STATE.CREATED:
                 if (m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false) m_UI_SATATE = UI_STATE.READY_TOUCH;
