@@ -76,9 +76,9 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
 
         if (isSelectMode)
         {
-            var colpanel = m_Close_Button.GetComponent<UIWidget>();
-            colpanel.leftAnchor.absolute = -51;
-            colpanel.rightAnchor.absolute = 51;
+            var closeButtonWidget = m_Close_Button.GetComponent<UIWidget>();
+            closeButtonWidget.leftAnchor.absolute = -51;
+            closeButtonWidget.rightAnchor.absolute = 51;
 
             // The deploy list is copied on open, so this array keeps the state from before the
             // player's changes.
