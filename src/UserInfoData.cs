@@ -98,12 +98,12 @@ public class UserInfoData
 		int regCount = parse["InfoList"].Count;
 		for (int i = 0; i < regCount; ++i)
 		{
-			int id = 0;
+			int secondIndex = 0;
 			// Each entry is [id, isOpen, level]; a duplicate id throws.
-			petInfo.Add(parse["InfoList"][i][id++].AsInt, new PetInfo
+			petInfo.Add(parse["InfoList"][i][secondIndex++].AsInt, new PetInfo
 			{
-				isOpen = parse["InfoList"][i][id++].AsInt == 1,
-				level = parse["InfoList"][i][id++].AsInt
+				isOpen = parse["InfoList"][i][secondIndex++].AsInt == 1,
+				level = parse["InfoList"][i][secondIndex++].AsInt
 			});
 		}
 	}
@@ -132,11 +132,11 @@ public class UserInfoData
 		int regCount = parse["InfoList"].Count;
 		for (int i = 0; i < regCount; ++i)
 		{
-			int id = 0;
-			planetInfo.Add(parse["InfoList"][i][id++].AsInt, new PlanetInfo
+			int secondIndex = 0;
+			planetInfo.Add(parse["InfoList"][i][secondIndex++].AsInt, new PlanetInfo
 			{
-				isOpen = parse["InfoList"][i][id++].AsInt == 1,
-				planetFullExp = parse["InfoList"][i][id++].AsInt
+				isOpen = parse["InfoList"][i][secondIndex++].AsInt == 1,
+				planetFullExp = parse["InfoList"][i][secondIndex++].AsInt
 			});
 		}
 
