@@ -529,9 +529,9 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
     /// The row's GameObject name is its product key; ids that are empty or contain "comingsoon" do
     /// nothing when tapped.
     /// </summary>
-    public void Click_URL(GameObject _val_1)
+    public void Click_URL(GameObject _row)
     {
-        string url = m_dicProduct[_val_1.name];
+        string url = m_dicProduct[_row.name];
         if (string.IsNullOrEmpty(url) || url.ToLower().Contains("comingsoon"))
         {
             return;

@@ -483,10 +483,10 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
         }
     }
 
-    public void Click_URL(GameObject _val_1)
+    public void Click_URL(GameObject _row)
     {
         // 대상 URL 가져오기
-        string _url = m_dicProduct[_val_1.name];
+        string _url = m_dicProduct[_row.name];
 
         // An empty id or one containing "comingsoon" is a placeholder and opens nothing.
         if (string.IsNullOrEmpty(_url) || _url.ToLower().Contains("comingsoon"))
@@ -519,7 +519,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
         Application.OpenURL(_url);
     }
 
-	public void Click_OUR_COMPANY(GameObject _val_1)
+	public void Click_OUR_COMPANY(GameObject _button)
 	{
 		// The click time is recorded so OnApplicationPause can tell that the player came back from
 		// the company page.
