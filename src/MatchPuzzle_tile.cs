@@ -61,15 +61,15 @@ public class MatchPuzzle_tile : MonoBehaviour
 					break;
 			}
 
-			switch (m_isMakeBoom)
+			switch (m_makeBoomType)
 			{
 				case SWIPE_BOOM_TYPE.L_LINE:
 				case SWIPE_BOOM_TYPE.EDGE:
 				case SWIPE_BOOM_TYPE.S_LINE_ROW:
 				case SWIPE_BOOM_TYPE.S_LINE_COL:
-					m_block = m_ENGINE.PopPOOL_BOOM( m_isMakeBoom, this );
+					m_block = m_ENGINE.PopPOOL_BOOM( m_makeBoomType, this );
 					m_block.transform.localPosition = this.transform.localPosition;
-					m_isMakeBoom = SWIPE_BOOM_TYPE.NONE;
+					m_makeBoomType = SWIPE_BOOM_TYPE.NONE;
 					if (_cacheTop != null)
 					{ 
 						m_block.m_top_obj = _cacheTop;
@@ -295,7 +295,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 		S_LINE_COL,
 		MATCH,
 	}
-	private SWIPE_BOOM_TYPE	m_isMakeBoom = SWIPE_BOOM_TYPE.NONE;
+	private SWIPE_BOOM_TYPE	m_makeBoomType = SWIPE_BOOM_TYPE.NONE;
 
 	/// <summary>
 	/// Tries one match shape centred on this tile and resolves it when it is found. Callers try the
@@ -459,7 +459,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 	/// </summary>
 	private void Matching(List<MatchPuzzle_tile> _tilelist, SWIPE_BOOM_TYPE _type, int[] _numArray)
 	{
-		m_isMakeBoom = _type;
+		m_makeBoomType = _type;
 
 		foreach (var member in _numArray)
 		{
@@ -482,7 +482,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 			{
 				// When the tile that will hold the bomb has a top overlay, the overlay is kept in
 				// _cacheTop and moved onto the new bomb in Update.
-				if (m_isMakeBoom != SWIPE_BOOM_TYPE.MATCH && m_isMakeBoom != SWIPE_BOOM_TYPE.NONE && child == this)
+				if (m_makeBoomType != SWIPE_BOOM_TYPE.MATCH && m_makeBoomType != SWIPE_BOOM_TYPE.NONE && child == this)
 				{
 					child.m_block.Call_Effect(child, null, 0, true);
 					_cacheTop = child.m_block.m_top_obj;
