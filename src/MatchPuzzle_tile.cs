@@ -96,7 +96,7 @@ public class MatchPuzzle_tile : MonoBehaviour
 		y = ( int ) ( Mathf.Abs( ( this.transform.localPosition.y + _tile_Gap * 0.5f - _tile_Gap * 4 ) / _tile_Gap ) );
 
 		int _count = 0;
-		bool _condition = false;
+		bool _inserted = false;
 		foreach (var child in m_ENGINE.m_TILE_LIST)
 		{
 			// Keeps the tile list sorted by y first, then x. The weight of 200 assumes x spans
@@ -104,12 +104,12 @@ public class MatchPuzzle_tile : MonoBehaviour
 			if (child.transform.localPosition.y * 200 + child.transform.localPosition.x > this.transform.localPosition.y * 200 + this.transform.localPosition.x)
 			{
 				m_ENGINE.m_TILE_LIST.Insert(_count, this);
-				_condition = true;
+				_inserted = true;
 				break;
 			}
 			_count++;
 		}
-		if (_condition == false)
+		if (_inserted == false)
 		{
 			m_ENGINE.m_TILE_LIST.Add(this);
 		}
@@ -502,17 +502,17 @@ public class MatchPuzzle_tile : MonoBehaviour
 				{
 					if (child.m_Dic_BoomLink[angle_row].m_block.m_type == MatchPuzzle_block.BLOCK_TYPE.OBSTRUCT || child.m_Dic_BoomLink[angle_row].m_block.m_top_obj != null)
 					{
-						bool _condition = false;
+						bool _inMatch = false;
 						foreach (var __child in _tilelist)
 						{
 							if (__child == child.m_Dic_BoomLink[angle_row])
 							{
-								_condition = true;
+								_inMatch = true;
 								break;
 							}
 						}
 
-						if (_condition == true)
+						if (_inMatch == true)
 							continue;
 
 						child.m_Dic_BoomLink[angle_row].m_block.Call_Effect(null, null, 0, false);
