@@ -343,12 +343,12 @@ public class MatchPuzzle_block : MonoBehaviour
 		float _speed = Random.Range(0.8f, 1.5f);
 		Vector3 myPos = transform.localPosition;
 
-		int _abs = (Random.Range(0, 2) == 0) ? 1 : -1;
+		int _sign = (Random.Range(0, 2) == 0) ? 1 : -1;
 
 		// Nested lerps form a quadratic Bezier through this side point. _t advances at 0.8 to 1.5
 		// per second, so the flight lasts about 0.67 to 1.25 s. Lerp clamps the final overshoot of
 		// _t.
-		Vector3 point = new Vector3(300*_abs, Random.Range(-300, 300));
+		Vector3 point = new Vector3(300*_sign, Random.Range(-300, 300));
 
 		Vector3 p1 = new Vector3();
 		Vector3 p2 = new Vector3();
