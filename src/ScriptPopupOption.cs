@@ -314,7 +314,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 	/// </summary>
 	private GameObject Make_Popup(GameObject _Prefab)
 	{
-		GameObject _popup = Instantiate(_Prefab) as GameObject;
+		GameObject _popup = Instantiate(_Prefab);
 		
 		_popup.SetActive(true);
 		_popup.transform.parent = transform;
