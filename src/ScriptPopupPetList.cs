@@ -182,9 +182,9 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
             // nothing sends no save.
             if (isDepChanged)
             {
-                var jobj = new Dictionary<string, string>();
-                jobj.Add("pet_deploy_info", Global_Manager.m_Player_Info.PetDeployInfoToJson());
-                StartCoroutine(Net_ST.I.OFF_Save(jobj));
+                var saveData = new Dictionary<string, string>();
+                saveData.Add("pet_deploy_info", Global_Manager.m_Player_Info.PetDeployInfoToJson());
+                StartCoroutine(Net_ST.I.OFF_Save(saveData));
             }
         }
         else
@@ -488,8 +488,8 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
         // READY_TOUCH again.
         m_UI_SATATE = UI_STATE.DO_GACHA;
 
-        var obj = Singleton<SceneMain>.I.Make_Popup(m_NonScrollPanelObj.transform, Resources.Load<GameObject>("Prefabs/Lobby/PopupGachaResult")).GetComponent<ScriptPopupGachaResult>();
-        obj.InitPopup(OnGachaResult);
+        var resultPopup = Singleton<SceneMain>.I.Make_Popup(m_NonScrollPanelObj.transform, Resources.Load<GameObject>("Prefabs/Lobby/PopupGachaResult")).GetComponent<ScriptPopupGachaResult>();
+        resultPopup.InitPopup(OnGachaResult);
     }
     
     public void CallBack(string _type)
@@ -504,9 +504,9 @@ public class ScriptPopupPetList : MonoBehaviour, MonoBehaviour_Event
                 Net_ST.I.INVEN_GEM -= 100;
                 Net_ST.I.Call_LogAdd(this, "펫 - 일반 뽑기", 1);
 
-                var jobj = new Dictionary<string, string>();
-                jobj.Add("gem", Net_ST.I.INVEN_GEM.ToString());
-                StartCoroutine(Net_ST.I.OFF_Save(jobj));
+                var saveData = new Dictionary<string, string>();
+                saveData.Add("gem", Net_ST.I.INVEN_GEM.ToString());
+                StartCoroutine(Net_ST.I.OFF_Save(saveData));
 
                 StartCoroutine(PlayGacha(true));
                 break;
