@@ -65,9 +65,9 @@ public class ScriptPopupCoupon : MonoBehaviour, MonoBehaviour_Event
                     Debug.Log("[쿠폰]:" + _msg.GetText());
 
                     // The first token picks the result. A token not listed here shows nothing.
-                    string _fun = _msg.NextToken();
+                    string _result = _msg.NextToken();
 
-                    switch (_fun)
+                    switch (_result)
                     {
                         case "fake":
                             STM.I.PopupOk(this, transform, "쿠폰등록 실패", "쿠폰 번호가 올바르지 않습니다.");
