@@ -146,9 +146,9 @@ public class ScriptPopupShopLite : MonoBehaviour, MonoBehaviour_Event
         }
         else
         {
-            string title = string.Format(STM.I.Trans(item.itemType == ShopItemType.Heart_Free ? "{0} {1}시간 을(를) 구입 할까요?" : "{0} {1}개 을(를) 구입 할까요?"), STM.I.Trans(item.name), item.count + item.bonusCount);
+            string message = string.Format(STM.I.Trans(item.itemType == ShopItemType.Heart_Free ? "{0} {1}시간 을(를) 구입 할까요?" : "{0} {1}개 을(를) 구입 할까요?"), STM.I.Trans(item.name), item.count + item.bonusCount);
             STM.I.PopupYesNo(this, this.transform, STM.I.Trans("아이템 구입"),
-              title,
+              message,
                                                     string.Format(STM.I.Trans("( [c][FF0000]{0}[-][/c] 별이 사용 됩니다 )"), item.price),
                                                     "CallBack", "아이템구매_Yes", "CallBack", "아이템구매_End");
         }

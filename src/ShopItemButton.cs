@@ -93,8 +93,8 @@ public class ShopItemButton : MonoBehaviour
                 buyButton.enabled = false;
                 // The tick difference is the remaining time, shown as minutes and seconds only.
                 // Hours are dropped: 1 h 5 m left shows "5:00".
-                DateTime nextShowDate = new DateTime(myInfo.nextShowTime - lastAdCheckTime.Ticks);
-                SetPriceText(String.Format("{0}:{1:D2}", nextShowDate.Minute, nextShowDate.Second));
+                DateTime timeLeft = new DateTime(myInfo.nextShowTime - lastAdCheckTime.Ticks);
+                SetPriceText(String.Format("{0}:{1:D2}", timeLeft.Minute, timeLeft.Second));
                 ShakeButton shake_button = buyButton.GetComponent<ShakeButton>();
                 if (shake_button != null)
                 {
