@@ -193,10 +193,10 @@ public class Result_Manager : Singleton<Result_Manager>
             _intPlanetFullExp = _intMaxLevelExp;
         }
 
-        int _intPlanetProgress = 0; int _intLevelProgress = 1;
-        Global_Manager.m_Planet_Res[Global_Manager.m_Select_Stage.m_Planet_Num].CalcPlanetProgress(_intPlanetFullExp, out _intPlanetProgress, out _intLevelProgress);
+        int _intPlanetProgress = 0; int _intPlantLevel = 1;
+        Global_Manager.m_Planet_Res[Global_Manager.m_Select_Stage.m_Planet_Num].CalcPlanetProgress(_intPlanetFullExp, out _intPlanetProgress, out _intPlantLevel);
 
-        if (_intLevelProgress >= Match3_Manager.I.m_Object_Planet.UNLOCK_LEVEL)
+        if (_intPlantLevel >= Match3_Manager.I.m_Object_Planet.UNLOCK_LEVEL)
         {
             int nextPlanetId = Global_Manager.m_Select_Stage.m_Planet_Num + 1;
 
