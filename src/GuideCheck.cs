@@ -45,9 +45,9 @@ public class GuideCheck
         var cnt = jsonN["InfoList"].Count;
         for (int i = 0; i < cnt; i++)
         {
-            int key = 0;
+            int secondIndex = 0;
 
-            GuideInfo.Add((string)jsonN["InfoList"][i][key++], (jsonN["InfoList"][i][key++].AsInt == 1) ? true : false);
+            GuideInfo.Add((string)jsonN["InfoList"][i][secondIndex++], (jsonN["InfoList"][i][secondIndex++].AsInt == 1) ? true : false);
         }
     }
 
@@ -77,10 +77,10 @@ public class GuideCheck
         int info_cnt = 0;
         foreach (var item in GuideInfo)
         {
-            int key = 0;
+            int secondIndex = 0;
 
-            jsonN["InfoList"][info_cnt][key++] = item.Key;
-            jsonN["InfoList"][info_cnt][key++].AsInt = (item.Value) ? 1 : 0;
+            jsonN["InfoList"][info_cnt][secondIndex++] = item.Key;
+            jsonN["InfoList"][info_cnt][secondIndex++].AsInt = (item.Value) ? 1 : 0;
 
             info_cnt++;
         }
