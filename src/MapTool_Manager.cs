@@ -888,10 +888,10 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
             int depth_cnt = 0;
 
             // tile의 가로 값
-            int width_cnt = 0;
+            int row_cnt = 0;
 
             // 현재 가로에서 타일 세로 위치 값
-            int height_cnt = 0;
+            int col_cnt = 0;
 
             while (!sr.EndOfStream)
             {
@@ -901,7 +901,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
                 // same "e" line is then skipped by the check below.
                 if(msg == "e")
                 {
-                    width_cnt = height_cnt = 0;
+                    row_cnt = col_cnt = 0;
                     depth_cnt++;
                 }
                 if (msg == "s" || msg == "e" || msg == null) continue;
@@ -913,32 +913,32 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
                     // Every saved row ends with "|", so Split leaves an empty last token. For
                     // example, 8 tiles give 9 tokens, and the loop stops after index 7. This check
                     // must run before parsing, because the empty token has no fields.
-                    if (height_cnt == tokens.Length - 1)
+                    if (col_cnt == tokens.Length - 1)
                         break;
                     switch (depth_cnt)
                     {
                         // tile
                         case 0:
-                            // Row width_cnt and column height_cnt of the tile grid. Each cell
+                            // The cell at row_cnt, col_cnt of the tile grid. Each cell
                             // holds "kind,number,top,root", and each field is parsed to an int and
                             // cast to its enum.
-                            m_Map[width_cnt][height_cnt].SetKind((BLOCK_KIND)int.Parse(_tokens[0]), int.Parse(_tokens[1]));
-                            m_Map[width_cnt][height_cnt].SetKind((TOP_KIND)int.Parse(_tokens[2]));
-                            m_Map[width_cnt][height_cnt].SetKind((ROOT_KIND)int.Parse(_tokens[3]));
+                            m_Map[row_cnt][col_cnt].SetKind((BLOCK_KIND)int.Parse(_tokens[0]), int.Parse(_tokens[1]));
+                            m_Map[row_cnt][col_cnt].SetKind((TOP_KIND)int.Parse(_tokens[2]));
+                            m_Map[row_cnt][col_cnt].SetKind((ROOT_KIND)int.Parse(_tokens[3]));
                             break;
                         // line_vertical
                         case 1:
-                            m_line_vertical[width_cnt][height_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
+                            m_line_vertical[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
                             break;
                         // line_horizontal
                         case 2:
-                            m_line_horizontal[width_cnt][height_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
+                            m_line_horizontal[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
                             break;
                     }
-                    height_cnt++;
+                    col_cnt++;
                 }
-                height_cnt = 0;
-                width_cnt++;
+                col_cnt = 0;
+                row_cnt++;
             }
             Debug.Log("불러오기 성공");
             if(isShowPopup)
