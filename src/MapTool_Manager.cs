@@ -909,7 +909,7 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
                 string[] tokens = msg.Split('|');
                 for (int i = 0; i < tokens.Length; i++)
                 {
-                    string[] _tokens = tokens[i].Split(',');
+                    string[] fields = tokens[i].Split(',');
                     // Every saved row ends with "|", so Split leaves an empty last token. For
                     // example, 8 tiles give 9 tokens, and the loop stops after index 7. This check
                     // must run before parsing, because the empty token has no fields.
@@ -922,17 +922,17 @@ public class MapTool_Manager : Singleton<MapTool_Manager>
                             // The cell at row_cnt, col_cnt of the tile grid. Each cell
                             // holds "kind,number,top,root", and each field is parsed to an int and
                             // cast to its enum.
-                            m_Map[row_cnt][col_cnt].SetKind((BLOCK_KIND)int.Parse(_tokens[0]), int.Parse(_tokens[1]));
-                            m_Map[row_cnt][col_cnt].SetKind((TOP_KIND)int.Parse(_tokens[2]));
-                            m_Map[row_cnt][col_cnt].SetKind((ROOT_KIND)int.Parse(_tokens[3]));
+                            m_Map[row_cnt][col_cnt].SetKind((BLOCK_KIND)int.Parse(fields[0]), int.Parse(fields[1]));
+                            m_Map[row_cnt][col_cnt].SetKind((TOP_KIND)int.Parse(fields[2]));
+                            m_Map[row_cnt][col_cnt].SetKind((ROOT_KIND)int.Parse(fields[3]));
                             break;
                         // line_vertical
                         case 1:
-                            m_line_vertical[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
+                            m_line_vertical[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(fields[0]));
                             break;
                         // line_horizontal
                         case 2:
-                            m_line_horizontal[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(_tokens[0]));
+                            m_line_horizontal[row_cnt][col_cnt].SetKind((LINE_KIND)int.Parse(fields[0]));
                             break;
                     }
                     col_cnt++;
