@@ -62,10 +62,10 @@ public class Item_Manager : Singleton<Item_Manager>
 					  ref D_Int32 _count )
 	{
 		// Returns whether a use was available; the count never goes below 0.
-		bool _isStop = _count > 0;
+		bool _isUsed = _count > 0;
 		_count = (int)_count - 1 > 0 ? (int)_count - 1 : 0;
 		_label.text = _count.ToString();
-		return _isStop;
+		return _isUsed;
 	}
 	#endregion
 
