@@ -23,11 +23,11 @@ public class Pool_Manager : MonoBehaviour
 		Push(obj);
 	}
 
-	public void Init(int _poolSize, GameObject _obj = null)
+	public void Init(int _poolSize, GameObject _prefab = null)
 	{
 		// A null prefab argument keeps the current prefab; only the shortfall up to the pool size
 		// is created.
-		m_prefab = _obj ?? m_prefab;
+		m_prefab = _prefab ?? m_prefab;
 		int createCount = _poolSize - m_listObj.Count;
 		for (int i = 0; i < createCount; ++i)
 		{
