@@ -380,10 +380,10 @@ public class Tutorial_Manager : Singleton<Tutorial_Manager>
     public int GetBlockColor()
     {
         if (colorList.Count <= 0) return 0;
-        int i = colorList[0];
+        int color = colorList[0];
         colorList.RemoveAt(0);
 
-        return i;
+        return color;
     }
 
     private IEnumerator WaitSeconds(float delay)
