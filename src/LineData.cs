@@ -17,8 +17,8 @@ public class LineData : BaseData
 		// shift down.
 		float offset = 42.5f - m_sprite_line.width * 0.2f;
 		float start_xy = 294.0f;
-		float xx = -start_xy + _x * 85 + ( _isRotate ? 0 : offset );
-		float yy = start_xy - _y * 85 - ( _isRotate ? offset : 0 );
+		float xx = -start_xy + _x * Global_Manager.TILE_SIZE + ( _isRotate ? 0 : offset );
+		float yy = start_xy - _y * Global_Manager.TILE_SIZE - ( _isRotate ? offset : 0 );
 		transform.localPosition = new Vector3( xx, yy );
 		if( _isRotate )
 		{

@@ -31,8 +31,8 @@ public class TileData : BaseData
 		// Tiles sit on an 85-unit grid centred on the parent; with an 85-wide sprite baseX is
 		// 297.5, so tile (0,0) lands at (-297.5, 297.5) and y grows downward.
 		float baseX = 340.0f - (m_sprite_block.width * 0.5f);
-		float posX = -baseX + (_x * 85);
-		float posY = baseX - (_y * 85);
+		float posX = -baseX + (_x * Global_Manager.TILE_SIZE);
+		float posY = baseX - (_y * Global_Manager.TILE_SIZE);
 		transform.localPosition = new Vector3(posX, posY);
 	}
 
