@@ -254,21 +254,21 @@ public class MapData_Manager : Singleton<MapData_Manager>
 
             while (_txt != "s")
             {
-                string[] _text = _txt.Split(',');
+                string[] _fields = _txt.Split(',');
 
                 switch(type)
                 {
                     case 0:
-                        _stone_health = int.Parse(_text[0]);
-                        _stone_num = int.Parse(_text[1]);
+                        _stone_health = int.Parse(_fields[0]);
+                        _stone_num = int.Parse(_fields[1]);
                         break;
                     case 1:
-                        _chain_health = int.Parse(_text[0]);
-                        _chain_num = int.Parse(_text[1]);
+                        _chain_health = int.Parse(_fields[0]);
+                        _chain_num = int.Parse(_fields[1]);
                         break;
                     case 2:
-                        _bubble_health = int.Parse(_text[0]);
-                        _bubble_num = int.Parse(_text[1]);
+                        _bubble_health = int.Parse(_fields[0]);
+                        _bubble_num = int.Parse(_fields[1]);
                         break;
                 }
        
