@@ -26,12 +26,12 @@ public class MatchPuzzle_line : MonoBehaviour
 		y = _y;
 		// Horizontal barriers sit on the right edge of the tile cell: half the 85-unit cell minus
 		// a fifth of the sprite width.
-		float add = (85.0f/2.0f) - (m_Sprite.width*0.2f);
+		float add = (Global_Manager.TILE_SIZE/2.0f) - (m_Sprite.width*0.2f);
 		float sub = 294.0f;
 		// Cells are 85 units, with origin shifted -294 in x and +294 in y, so (0,0) is top-left
 		// and y grows downwards.
-		float px = -sub + (_x*85) + (_isRotate?0:add);
-		float py = sub - (_y*85) - (_isRotate?add:0);
+		float px = -sub + (_x*Global_Manager.TILE_SIZE) + (_isRotate?0:add);
+		float py = sub - (_y*Global_Manager.TILE_SIZE) - (_isRotate?add:0);
 		transform.localPosition = new Vector3 (px, py);
 		if (_isRotate) {
 			transform.localEulerAngles = new Vector3 (0, 0, 90);
