@@ -31,7 +31,7 @@ public class PlanetResData : Global_Manager.ICSVLoader
 	/// </summary>
 	public void CalcPlanetProgress(int exp, out int planetProgressPoint, out int plantLevel)
 	{
-		var editExp = exp;
+		var originalExp = exp;
 		planetProgressPoint = 0;
 		plantLevel = 1;
 		var subStages = Global_Manager.m_STAGE_Dictionary.Values.Where(item => item.m_Planet_Num == index && item.m_Level_Num == 1).ToList();
@@ -74,7 +74,7 @@ public class PlanetResData : Global_Manager.ICSVLoader
 		planetProgressPoint = (int)currentRate;
 
 		// Reaching the total snaps progress to exactly 100, hiding rounding loss.
-		if (editExp >= fullExp)
+		if (originalExp >= fullExp)
 		{
 			planetProgressPoint = Global_Manager.PLANT_PROGRESS_MAX;
 		}
