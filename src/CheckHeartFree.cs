@@ -39,12 +39,12 @@ public class CheckHeartFree : Singleton<CheckHeartFree>
 			var destTime = Global_Manager.m_Player_Info.heartFreeInfo.startTime.AddHours(Global_Manager.m_Player_Info.heartFreeInfo.freeTime);
 			// Remaining time uses local clock, e.g. start 10:00 with freeTime 2 gives 12:00 as the
 			// end.
-			var sec = (destTime - System.DateTime.Now).TotalSeconds;
-			if (sec > 0)
+			var remainingSec = (destTime - System.DateTime.Now).TotalSeconds;
+			if (remainingSec > 0)
 			{
 				isFree = true;
-				min = (int)(sec / 60);
-				this.sec = (int)(sec % 60);
+				min = (int)(remainingSec / 60);
+				this.sec = (int)(remainingSec % 60);
 			}
 			else
 			{
