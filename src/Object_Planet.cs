@@ -157,7 +157,7 @@ public class Object_Planet : MonoBehaviour {
         // Share of the whole tree-stage count that actually changes the plant art, scaled to 100.
         // With 5 stages and growEndLevel 3 this is 3 / 5 * 100 = 60, so progress 30 gives a growth
         // value of 0.5.
-        GROW_PROGRESS_MAX = (float)growEndLevel / Global_Manager.m_Planet_Res[m_ID].treeSpineNumbers.Length * 100f;
+        GROW_PROGRESS_MAX = (float)growEndLevel / Global_Manager.m_Planet_Res[m_ID].treeSpineNumbers.Length * Global_Manager.PLANT_PROGRESS_MAX;
 
         if (lastOpenInfo == false) {
             SetPlanetGrowth(0f);
