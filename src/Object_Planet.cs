@@ -162,8 +162,8 @@ public class Object_Planet : MonoBehaviour {
         if (lastOpenInfo == false) {
             SetPlanetGrowth(0f);
         } else {
-            // Progress at or above GROW_PROGRESS_MAX gives a value past 1; the clip offsets are
-            // then extrapolated past their end points, because Mathf.Lerp clamps its t to 0..1.
+            // Progress at or above GROW_PROGRESS_MAX gives a value of 1 or more; Mathf.Lerp clamps
+            // its t to 0..1, so the clip offsets then stay at their end points.
             SetPlanetGrowth(planetProgress / GROW_PROGRESS_MAX);
         }
 
