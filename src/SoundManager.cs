@@ -158,11 +158,11 @@ public static class SoundManager
 
     static Speaker GetPlayableSpeaker()
     {
-        var soundList = speakerList.Where(item => item.isPlaying == false);
+        var idleSpeakers = speakerList.Where(item => item.isPlaying == false);
 
-        if (soundList.Count() > 0)
+        if (idleSpeakers.Count() > 0)
         {
-            return soundList.First();
+            return idleSpeakers.First();
         }
 
         // 플레이 가능한 스피커가 존재하지 않으면 새로 하나 만든다!
@@ -231,14 +231,14 @@ public static class SoundManager
         audioDataList.Clear();
         for (int i = 0; i < soundInfoList.Count; i++)
         {
-            AudioClip source = Resources.Load<AudioClip>(string.Format("Sound/{0}", soundInfoList[i].fileName));
-            if (source == null)
+            AudioClip clip = Resources.Load<AudioClip>(string.Format("Sound/{0}", soundInfoList[i].fileName));
+            if (clip == null)
             {
                 Debug.LogError(string.Format("사운드 로드 실패 : {0}/{1}", soundInfoList[i].soundName, soundInfoList[i].fileName));
                 continue;
             }
 
-            audioDataList.Add(soundInfoList[i].soundName, source);
+            audioDataList.Add(soundInfoList[i].soundName, clip);
         }
     }
 
