@@ -349,7 +349,6 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
     void Goto_Next_Scene()
     {
-        string _scene_name = "LobbyScene";
         // Update keeps calling Show_Policy every frame; these guards make the push and the scene
         // load happen once.
         if (!m_isPushed)

@@ -245,7 +245,6 @@ public class SceneObserver : MonoBehaviour
 		else
         {
             string _s_type = Net_ST.I.LOADTEXT("SOCIAL_TYPE", "");
-            string _s_id = Net_ST.I.LOADTEXT("SOCIAL_ID", "");
             string _id = Net_ST.I.LOADTEXT("LOGIN_UID", "");
 
             // A saved social login skips quick join/login here and marks the player as returning.
