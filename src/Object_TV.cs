@@ -507,8 +507,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
             {
                 if (result.m_texture != null)
                 {
-                    GameObject _tex = target.transform.Find("poster").gameObject;
-                    UITexture _poster = _tex.GetComponent<UITexture>();
+                    UITexture _poster = target.transform.Find("poster").gameObject.GetComponent<UITexture>();
                     _poster.mainTexture = result.m_texture;
                     // At first the UV shows only the leftmost square frame of the strip.
                     _poster.uvRect = new Rect(0, 0, ((float)_poster.mainTexture.height / (float)_poster.mainTexture.width), 1f);
