@@ -89,7 +89,7 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
         SetTween();
     }
 
-    #region AD bottle
+    #region AD TV
 
     /// <summary>
     /// Does nothing while the object is inactive, because StartCoroutine cannot run on an inactive
@@ -393,11 +393,11 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
         m_dicRow.Add(m_item_rowObj.name, m_item_rowObj);
         m_item_rowObj.SetActive(_max > 0);
 
-        List<int> m_shuffleIndex = new List<int>(_max);
-        Dictionary<int, string> m_dicShuffle = new Dictionary<int, string>();
+        List<int> _shuffleIndex = new List<int>(_max);
+        Dictionary<int, string> _dicShuffle = new Dictionary<int, string>();
         for (int i = 0; i < _max; i++)
         {
-            m_shuffleIndex.Add(i);
+            _shuffleIndex.Add(i);
         }
         // Each entry has five tokens, and only the second (id) and fourth (icon) are used. Each
         // entry is placed at a random free index, which shuffles the list without repeats.
@@ -408,26 +408,26 @@ public class Object_TV : MonoBehaviour, MonoBehaviour_Event
             _msg.NextToken();
             string _icon = _msg.NextToken();
             _msg.NextToken();
-            int j = m_shuffleIndex[UnityEngine.Random.Range(0, m_shuffleIndex.Count)];
-            m_shuffleIndex.Remove(j);
+            int j = _shuffleIndex[UnityEngine.Random.Range(0, _shuffleIndex.Count)];
+            _shuffleIndex.Remove(j);
             // A backtick joins id and icon, so neither value may contain one.
-            m_dicShuffle.Add(j, _id + "`" + _icon);
+            _dicShuffle.Add(j, _id + "`" + _icon);
         }
 
         for (int i = 0; i < _max; i++)
         {
-            string _id = m_dicShuffle[i].Split(new char[] { '`' })[0];
-            string _icon = m_dicShuffle[i].Split(new char[] { '`' })[1];
+            string _id = _dicShuffle[i].Split(new char[] { '`' })[0];
+            string _icon = _dicShuffle[i].Split(new char[] { '`' })[1];
             string _key = "Item_" + i;
 
             if (!m_dicRow.ContainsKey(_key))
             {
-                var obj = Instantiate<GameObject>(m_item_rowObj);
-                obj.name = _key;
-                obj.transform.parent = m_item_table.transform;
-                obj.transform.localScale = m_item_table.transform.localScale;
-                obj.transform.localRotation = Quaternion.Euler(Vector3.zero);
-                m_dicRow.Add(_key, obj);
+                var _row = Instantiate<GameObject>(m_item_rowObj);
+                _row.name = _key;
+                _row.transform.parent = m_item_table.transform;
+                _row.transform.localScale = m_item_table.transform.localScale;
+                _row.transform.localRotation = Quaternion.Euler(Vector3.zero);
+                m_dicRow.Add(_key, _row);
             }
 
             if (!m_dicProduct.ContainsKey(_key))
