@@ -302,18 +302,18 @@ public class SceneMain : Singleton<SceneMain> {
         m_UI_SATATE = UI_STATE.PLAY_GAME;
 
         int planetProgress;
-        int planetLevel = 1;
+        int plantLevel = 1;
 
-        // The planet level comes from the accumulated exp. The stage is picked at random among
+        // The plant level comes from the accumulated exp. The stage is picked at random among
         // stages of this planet whose tree level matches. If no stage matches, indexing the empty
         // list throws.
-        Global_Manager.m_Planet_Res[planetId].CalcPlanetProgress(Global_Manager.m_Player_Info.planetInfo[planetId].planetFullExp, out planetProgress, out planetLevel);
+        Global_Manager.m_Planet_Res[planetId].CalcPlanetProgress(Global_Manager.m_Player_Info.planetInfo[planetId].planetFullExp, out planetProgress, out plantLevel);
 
-        var currentStageList = Global_Manager.m_STAGE_Dictionary.Values.Where(item => item.m_Planet_Num == planetId && item.m_Tree_Num == planetLevel);
+        var currentStageList = Global_Manager.m_STAGE_Dictionary.Values.Where(item => item.m_Planet_Num == planetId && item.m_Tree_Num == plantLevel);
         var randIdx = UnityEngine.Random.Range(0, currentStageList.Count());
         var selectedStageId = currentStageList.ToList()[randIdx].m_ID;
         
-        Debug.Log(string.Format("Start Stage : id = {0} / plant = {1} / randIdx = {2} / so = {3}", planetId, planetLevel, randIdx, selectedStageId));
+        Debug.Log(string.Format("Start Stage : id = {0} / plant = {1} / randIdx = {2} / so = {3}", planetId, plantLevel, randIdx, selectedStageId));
 
         StartCoroutine(StartGameAnimation(selectedStageId, planetId));
     }
