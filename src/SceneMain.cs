@@ -212,8 +212,8 @@ public class SceneMain : Singleton<SceneMain> {
         var list = Global_Manager.m_Planet_Res.Values.ToList();
         for (int i = 0; i < list.Count; i++)
         {
-            var tObj = NGUITools.AddChild(m_Group_Planets.gameObject, m_Object_Planet_Prefab);
-            tObj.GetComponent<Object_Planet>().Init(list[i].index, i);
+            var planetObj = NGUITools.AddChild(m_Group_Planets.gameObject, m_Object_Planet_Prefab);
+            planetObj.GetComponent<Object_Planet>().Init(list[i].index, i);
         }
 
         m_Scroll_Planet.Init(m_Selected_Planet_Index);
