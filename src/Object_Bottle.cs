@@ -26,8 +26,8 @@ public class Object_Bottle : MonoBehaviour
 
     public void SetTween()
     {
-        var uiRoot = NGUITools.FindInParents<UIPanel>(gameObject);
-        var ViewSize = uiRoot.GetViewSize();
+        var panel = NGUITools.FindInParents<UIPanel>(gameObject);
+        var ViewSize = panel.GetViewSize();
 
         // Starts 1.1 view widths left so it enters fully off-screen and exits the same distance
         // right.
