@@ -149,9 +149,9 @@ public static class Global_Manager
 			var data = parser.Parse(reader);
 			for (int i = 2; i < data.Length; ++i)
 			{
-				T tmpData = new T();
-				tmpData.ParseFromCSV(data[i]);
-				list.Add(tmpData);
+				T item = new T();
+				item.ParseFromCSV(data[i]);
+				list.Add(item);
 			}
 		}
 		return list;
