@@ -26,16 +26,16 @@ public class Singleton<T> : MonoBehaviour, MonoBehaviour_Event where T : MonoBeh
     }
     public void Awake()
     {
-        GameObject _obj = GameObject.Find("Loading");
+        GameObject _loading = GameObject.Find("Loading");
         // No overlay means this scene was entered without ChangeScene, so the scene-change flag is
         // left as it is.
-        if (_obj == null) return;
-        TweenAlpha _ta = _obj.transform.GetChild(0).GetComponent<TweenAlpha>();
+        if (_loading == null) return;
+        TweenAlpha _ta = _loading.transform.GetChild(0).GetComponent<TweenAlpha>();
         _ta.PlayReverse();
         _ta.ResetToBeginning();
         _ta.enabled = true;
 
-        _ta.AddOnFinished(new EventDelegate(delegate { Destroy(_obj); }));
+        _ta.AddOnFinished(new EventDelegate(delegate { Destroy(_loading); }));
         // Clearing the flag here is what lets the next ChangeScene run; without an overlay it
         // stays set.
         Global_Manager.m_IsSceneChange = false;
@@ -52,10 +52,10 @@ public class Singleton<T> : MonoBehaviour, MonoBehaviour_Event where T : MonoBeh
     IEnumerator OnFinishedLoading(string _ID, List<string> _soundIDs)
     {
         Global_Manager.m_IsSceneChange = true;
-        GameObject _obj = Instantiate(Resources.Load("Prefabs/Loading")) as GameObject;
-        if (_obj == null) yield break;
-        _obj.name = "Loading";
-        DontDestroyOnLoad(_obj);
+        GameObject _loading = Instantiate(Resources.Load("Prefabs/Loading")) as GameObject;
+        if (_loading == null) yield break;
+        _loading.name = "Loading";
+        DontDestroyOnLoad(_loading);
         
         SoundManager.PlayEffectSound("Effect_Loading");
         GameObject staticCoroutine = new GameObject("StaticCoroutine");
