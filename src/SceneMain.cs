@@ -1372,7 +1372,7 @@ public class SceneMain : Singleton<SceneMain> {
         {
             // The counter counts lobby visits. The rating popup shows on the 5th, the counter
             // resets after that, and a non-number value ends it permanently.
-            result = ++result;
+            ++result;
 
             Net_ST.I.SAVETEXT("FIVE_STAR_VIEW", result.ToString());
 
